@@ -1,0 +1,22 @@
+using Microsoft.AspNetCore.Mvc.ApiExplorer;
+
+namespace ValroVo.Agent.Runtime.Agent.Common.ApiDescription;
+
+[AttributeUsage(AttributeTargets.Class)]
+public class PublicApiAttribute : Attribute, IApiDescriptionGroupNameProvider
+{
+    /// <summary>
+    /// This name is both the API description group and the policy name, so documents and policies
+    /// keyed by it must match.
+    /// </summary>
+    public const string Name = "public";
+
+    public PublicApiAttribute()
+    {
+        GroupName = Name;
+        PolicyName = Name;
+    }
+
+    public string GroupName { get; }
+    public string PolicyName { get; set; }
+}

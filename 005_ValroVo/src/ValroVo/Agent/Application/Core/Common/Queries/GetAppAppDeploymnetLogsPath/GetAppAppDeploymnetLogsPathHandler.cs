@@ -1,0 +1,46 @@
+using MediatR;
+using Microsoft.Extensions.Logging;
+using OneOf;
+using ValroVo.Agent.Domain.Core.Common.Repositories;
+using ValvaZo.Agent.Application.Core.Common.Dtos;
+
+namespace ValroVo.Agent.Application.Core.Common.Queries.GetAppAppDeploymnetLogsPath;
+
+/// <summary>
+/// Implementação concreta de <see cref="IRequestHandler{TRequest,TResponse}"/> que reprenta um manipulador de
+/// query que obtém o caminho dos logs de um determinado deployment
+/// </summary>
+public class GetAppAppDeploymnetLogsPathHandler : IRequestHandler<GetAppAppDeploymnetLogsPathQuery, OneOf<string, ErrorMessage>>
+{
+    private readonly IDeploymentRepository _deployments;
+    private readonly ILogger<GetAppAppDeploymnetLogsPathHandler> _logger;
+
+    /// <summary>
+    /// Cria uma instancia da classe
+    /// </summary>
+    public GetAppAppDeploymnetLogsPathHandler(IDeploymentRepository deployments, ILogger<GetAppAppDeploymnetLogsPathHandler> logger)
+    {
+        _deployments = deployments;
+        _logger = logger;
+    }
+
+    /// <inheritdoc />
+    public async Task<OneOf<string, ErrorMessage>> Handle(GetAppAppDeploymnetLogsPathQuery request, CancellationToken cancellationToken)
+    {
+        _logger.LogInformation("Query de busca de logs-path por deployment recebida: {NewLine}{@Request}", Environment.NewLine, request);
+        
+        var instance = await _deployments.GetByIdAsync(request.DeploymentId, cancellationToken);
+
+        if (instance == null)
+        {
+            return new ErrorMessage
+            {
+                Code = "get-host-logs-path",
+                Message = "Não foi localizado um deployment com o id informado"
+            };
+        }
+
+        // The path is built by plain concatenation and is not checked for existence here.
+        return instance.WorkDirectory + "/logs";
+    }
+}

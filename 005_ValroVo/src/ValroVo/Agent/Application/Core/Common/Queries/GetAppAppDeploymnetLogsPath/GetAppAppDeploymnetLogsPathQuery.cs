@@ -1,0 +1,11 @@
+using MediatR;
+using OneOf;
+using ValvaZo.Agent.Application.Core.Common.Dtos;
+
+namespace ValroVo.Agent.Application.Core.Common.Queries.GetAppAppDeploymnetLogsPath;
+
+/// <summary>
+/// Uma implementação concreta da classe <see cref="IRequest{TResponse}"/> que representa uma busca do
+/// caminho dos logs a partir do id de um deployment
+/// </summary>
+public record GetAppAppDeploymnetLogsPathQuery(Guid DeploymentId) : IRequest<OneOf<string, ErrorMessage>>;

@@ -1,0 +1,15 @@
+using Refit;
+
+namespace ValroVo.Agent.Application.Core.Common.SecurityProvider;
+
+/// <summary>
+/// Refit client for the security token service; the empty routes resolve against the client's base
+/// address.
+/// </summary>
+public interface IValrelinSecurityProviderApi
+{
+    [Post("")]
+    Task<ApiResponse<CreateTokenResponse>> CreateTokenAsync([Query] CreateTokenRequest query, [Body] CreateTokenRequest body);
+    [Get("")]
+    Task<IApiResponse> GetUsersAsync();
+}

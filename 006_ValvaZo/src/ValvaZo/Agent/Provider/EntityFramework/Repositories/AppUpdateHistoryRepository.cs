@@ -1,0 +1,42 @@
+using Microsoft.EntityFrameworkCore;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using ValvaZo.Agent.Domain.Core.Common;
+using ValvaZo.Agent.Domain.Core.Common.Repositories;
+using ValvaZo.Agent.Domain.Core.Common.ValueObjects;
+
+namespace ValvaZo.Agent.Provider.EntityFramework.Repositories
+{
+    public class AppUpdateHistoryRepository : IAppUpdateHistoryRepository
+    {
+        private readonly AbstractDbContext _dbContext;
+        public AppUpdateHistoryRepository(AbstractDbContext dbContext)
+        {
+            _dbContext = dbContext;
+        }
+
+        public async Task AddAsync(AppUpdateHistory instance, CancellationToken cancellationToken)
+        {
+            await _dbContext.Set<AppUpdateHistory>().AddAsync(instance, cancellationToken);
+        }
+
+        public async Task<AppUpdateHistory> GetLatestByApplicationAsync(ApplicationName applicationName, CancellationToken cancellationToken)
+        {
+            return await _dbContext.Set<AppUpdateHistory>()
+                .Where(x => x.Application == applicationName)
+                .OrderByDescending(x => x.CreatedAt)
+                .FirstOrDefaultAsync(cancellationToken);
+        }
+
+        public async Task<IEnumerable<AppUpdateHistory>> GetTopByApplicationAsync(int ammount, ApplicationName applicationName, CancellationToken cancellationToken)
+        {
+            return await _dbContext.Set<AppUpdateHistory>()
+                .Where(x => x.Application == applicationName)
+                .OrderByDescending(x => x.CreatedAt)
+                .Take(ammount)
+                .ToListAsync(cancellationToken);
+        }
+    }
+}

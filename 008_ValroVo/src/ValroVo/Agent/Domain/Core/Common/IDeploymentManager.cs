@@ -1,0 +1,11 @@
+namespace ValroVo.Agent.Domain.Core.Common;
+
+public interface IDeploymentManager
+{
+	/// <summary>
+	/// The download address comes from the patch, not from the deployment.
+	/// </summary>
+	Task DeployAsync(AppDeployment deployment, Uri downloadurl, CancellationToken cancellationToken);
+
+	Task UndeployAsync(AppDeployment deployment, CancellationToken cancellationToken);
+}

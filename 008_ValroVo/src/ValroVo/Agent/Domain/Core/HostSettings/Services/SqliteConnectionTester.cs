@@ -1,0 +1,32 @@
+using Microsoft.Extensions.Logging;
+using Microsoft.Data.Sqlite;
+using ValroVo.Agent.Domain.Core.HostSettings.ValueObjects;
+
+namespace ValroVo.Agent.Domain.Core.HostSettings.Services;
+
+public class SqliteConnectionTester : IDatabaseProviderConnectionTester
+{
+    private readonly ILogger<SqliteConnectionTester> _logger;
+
+    public SqliteConnectionTester(ILogger<SqliteConnectionTester> logger)
+    {
+        _logger = logger;
+    }
+
+    public string DatabaseProvider => "SqLite";
+
+    public DatabaseProviderTestConnectionInfo? TestConnection(string connectionString)
+    {
+        try
+        {
+            using var connection = new SqliteConnection(connectionString);
+            connection.Open();
+            return null;
+        }
+        catch (Exception ex)
+        {
+            _logger.LogWarning(ex, "Ocorreu algum erro ao se conectar com o Sqlite");
+        }
+        return null;
+    }
+}

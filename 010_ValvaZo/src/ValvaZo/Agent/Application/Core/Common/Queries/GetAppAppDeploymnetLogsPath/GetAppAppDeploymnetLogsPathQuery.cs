@@ -1,0 +1,12 @@
+using System;
+using MediatR;
+using OneOf;
+using ValvaZo.Agent.Application.Core.Common.Dtos;
+
+namespace ValvaZo.Agent.Application.Core.Common.Queries.GetAppAppDeploymnetLogsPath
+{
+    /// <summary>
+    /// The id is the only input; it is passed unchanged to the repository lookup.
+    /// </summary>
+    public record GetAppAppDeploymnetLogsPathQuery(Guid DeploymentId) : IRequest<OneOf<string, ErrorMessage>>;
+}

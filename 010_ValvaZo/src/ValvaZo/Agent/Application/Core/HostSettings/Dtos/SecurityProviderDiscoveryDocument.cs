@@ -1,0 +1,35 @@
+using Newtonsoft.Json;
+using System.Text;
+using System.Web;
+using ValvaZo.Agent.Application.Core.Common.SecurityProvider;
+
+namespace ValvaZo.Agent.Application.Core.HostSettings.Dtos
+{
+    public record SecurityProviderDiscoveryDocument
+    {
+        [JsonProperty("token_endpoint")]
+        public string? TokenEndpoint { get; set; }
+
+        private static readonly JsonSerializerSettings s_jsonSerializerSettings = new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore };
+
+        public HttpRequestMessage CreateTokenRequest(CreateTokenRequest payload)
+        {
+            var queryParams = new string[]
+            {
+                $"grant_type={HttpUtility.UrlEncode(payload.GrantType)}",
+                $"username={HttpUtility.UrlEncode(payload.Username)}",
+                $"password={HttpUtility.UrlEncode(payload.Password)}"
+            };
+
+            var url = new Uri($"{TokenEndpoint}?{string.Join("&", queryParams)}");
+
+            var serializedPayload = JsonConvert.SerializeObject(payload, s_jsonSerializerSettings);
+
+            return new HttpRequestMessage(HttpMethod.Post, url)
+            {
+                Content = new StringContent(serializedPayload, Encoding.UTF8, "application/json"),
+                Headers = { { "User-Agent", "valvazo-agent" } }
+            };
+        }
+    }
+}

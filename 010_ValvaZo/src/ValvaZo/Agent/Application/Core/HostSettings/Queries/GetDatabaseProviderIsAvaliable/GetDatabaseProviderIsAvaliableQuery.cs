@@ -1,0 +1,23 @@
+using ValvaZo.Agent.Application.Core.Common.Dtos;
+using ValvaZo.Agent.Application.Core.HostSettings.Dtos;
+using MediatR;
+using OneOf;
+
+namespace ValvaZo.Agent.Application.Core.HostSettings.Queries.GetDatabaseProviderIsAvaliable
+{
+    public record GetDatabaseProviderIsAvaliableQuery : IRequest<OneOf<DatabaseProviderTestConnectionInfo, ErrorMessage>>
+    {
+        /// <summary>
+        /// Carries the provider name and connection string to test. The answer is either a
+        /// per-check status report or an ErrorMessage.
+        /// </summary>
+        public GetDatabaseProviderIsAvaliableQuery(string provider, string connectionString)
+        {
+            Provider = provider;
+            ConnectionString = connectionString;
+        }
+
+        public string Provider { get; set; }
+        public string ConnectionString { get; set; }
+    }
+}
