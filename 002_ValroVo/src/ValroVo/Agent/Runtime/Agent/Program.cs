@@ -5,12 +5,7 @@ using Microsoft.Extensions.Hosting.WindowsServices;
 using ValroVo.Agent.Runtime.Agent.Startup;
 using ValroVo.Agent.CrossCutting.DependencyInjection;
 using ValroVo.Agent.Runtime.Agent;
-using ValroVo.Agent.Application.Core.ApiResults;
-using ValroVo.Agent.Runtime.Agent.Common.Extensions;
 using AgentInstance = ValvaZo.Agent.Domain.Core.AgentInstance;
-using ValroVo.Agent.Runtime.Agent.Common.Handlers;
-using ValroVo.Agent.Runtime.Agent.Common.Handlers.RepositoriesManager;
-using ValroVo.Agent.Runtime.Agent.Common.Handlers.RepositoriesManager.Custom;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Hosting;
 

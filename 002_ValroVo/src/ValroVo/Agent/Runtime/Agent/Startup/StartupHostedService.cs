@@ -17,6 +17,12 @@ public class StartupHostedService : BackgroundService
 		_configuration = configuration;
 	}
 
+	/// <summary>
+	/// Awaits the steps before the next hosted service starts, so UpdateSearcher and HostExecutor
+	/// find the database migrated.
+	/// </summary>
+	public override Task StartAsync(CancellationToken cancellationToken) => ExecuteAsync(cancellationToken);
+
 	protected async override Task ExecuteAsync(CancellationToken stoppingToken)
 	{
 		// The scope stays open until the database startup finishes, then its services are

@@ -35,7 +35,7 @@ public class UpdateSearcher : IHostedService
         // both steps succeed.
         await using var dbContext = serviceScope.ServiceProvider.GetRequiredService<AbstractDbContext>();
         var updateService = serviceScope.ServiceProvider.GetRequiredService<IUpdateManager>();
-        var deploymentEntity = await updateService.FindAndDeployAsync(ApplicationName.Agent, cancellationToken).ConfigureAwait(false);
+        var deploymentEntity = await updateService.FindAndDeployAsync(ApplicationName.Host, cancellationToken).ConfigureAwait(false);
         if (deploymentEntity is not null)
         {
             var hostManager = serviceScope.ServiceProvider.GetRequiredService<IHostManager>();

@@ -6,7 +6,7 @@ namespace ValroVo.Agent.Application.Core.Common.SecurityProvider;
 /// Refit client for the security token service; the empty routes resolve against the client's base
 /// address.
 /// </summary>
-public interface IValrelinSecurityProviderApi
+public partial interface IValrelinSecurityProviderApi
 {
     [Post("")]
     Task<ApiResponse<CreateTokenResponse>> CreateTokenAsync([Query] CreateTokenRequest query, [Body] CreateTokenRequest body);

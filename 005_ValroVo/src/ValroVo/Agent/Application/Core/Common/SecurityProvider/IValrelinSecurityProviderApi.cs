@@ -6,7 +6,7 @@ namespace ValroVo.Agent.Application.Core.Common.SecurityProvider;
 /// Representa uma abstração que gerencia os acessos ao serviço Valrelin.Security.Provider
 /// </summary>
 [Headers("User-Agent: ValroVoAgent/1.0")]
-public interface IValrelinSecurityProviderApi
+public partial interface IValrelinSecurityProviderApi
 {
     /// <summary>
     /// Solicita um token de acesso

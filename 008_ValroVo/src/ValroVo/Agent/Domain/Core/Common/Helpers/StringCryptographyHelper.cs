@@ -5,7 +5,7 @@ namespace ValroVo.Agent.Domain.Core.Common.Helpers;
 public static class StringCryptographyHelper
 {
 	// Note: Most secure solution would be to save the key at the Windows Certificate Store :)
-	private const string CryptoKey = "<CRYPTO_KEY_BASE64>";
+	private const string CryptoKey = "SZ4ZmmE5iR1pgc+u86Sugcuy3kWD0dz5Xp30+ESBgIM=";
 
 	public static string Encrypt(string value)
 	{

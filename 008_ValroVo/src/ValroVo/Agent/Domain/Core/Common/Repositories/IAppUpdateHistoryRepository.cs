@@ -11,5 +11,5 @@ public interface IAppUpdateHistoryRepository
 	/// <summary>
 	/// Returns at most the given number of history entries for the application.
 	/// </summary>
-	Task<IEnumerable<AppUpdateHistory>> GetTopByApplicationAsync(int ammount, ApplicationName applicationName, CancellationToken cancellationToken);
+	Task<IEnumerable<AppUpdateHistory>> GetTopByApplicationAsync(int limit, ApplicationName application, CancellationToken cancellationToken);
 }

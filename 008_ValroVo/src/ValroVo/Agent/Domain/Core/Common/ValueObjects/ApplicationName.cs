@@ -6,5 +6,10 @@ namespace ValroVo.Agent.Domain.Core.Common.ValueObjects;
 public enum ApplicationName : byte
 {
 	ValroVo = 1,
-	ValroVoAgent = 2
+	ValroVoAgent = 2,
+
+	/// <summary>
+	/// The Host program: another name for <see cref="ValroVo"/>.
+	/// </summary>
+	Host = ValroVo
 }

@@ -1,4 +1,4 @@
-namespace ValroVo.Agent.Provider.UpdateManager.ClientApi.Interfaces;
+namespace ValroVo.Agent.Provider.HttpServices.Interfaces;
 
 using Refit;
 using ValroVo.Agent.Domain.Core.Common.ValueObjects;

@@ -6,7 +6,7 @@ using System.Net;
 using System.Threading.Tasks;
 using ValvaZo.Agent.Domain.Core;
 
-namespace ValroVo.Agent.Provider.UpdateManager.ClientApi.Services;
+namespace ValroVo.Agent.Provider.HttpServices.Services;
 
 public class OnlineUpdateManagerApi : IUpdateManagerApi
 {

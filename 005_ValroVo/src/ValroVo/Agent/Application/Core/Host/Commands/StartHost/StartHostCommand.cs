@@ -1,6 +1,5 @@
 using MediatR;
 using OneOf;
-using ValroVo.Agent.Domain.Core.Host.States;
 using ValvaZo.Agent.Application.Core.Common.Dtos;
 
 namespace ValroVo.Agent.Application.Core.Host.Commands.StartHost;

@@ -46,7 +46,7 @@ public class StartHostHandler : IRequestHandler<StartHostCommand, OneOf<bool, Er
         // If deployment is not informed, getting the last one.
         var toStart = request.DeploymentId.HasValue
             ? await _deployments.GetByIdAsync(request.DeploymentId.Value, cancellationToken)
-            : await _deployments.GetLatestByApplicationAsync(ApplicationName.AppClient, cancellationToken);
+            : await _deployments.GetLatestByApplicationAsync(ApplicationName.Host, cancellationToken);
 
         // Validate deployment
         var validation = Validate(toStart!);

@@ -7,4 +7,4 @@ namespace ValroVo.Agent.Application.Core.HostSettings.Commands.SetSecurityProvid
 /// Carries discoverable security provider settings; its handler is defined elsewhere.
 /// </summary>
 public record SetSecurityProviderDiscoverableSettingsCommand(SecurityProviderDiscoverableSettingsResource Data)
-    : IRequest;
+    : IRequest<Unit>;

@@ -88,27 +88,27 @@ public class SetSecurityProviderSettingsHandler(
     private async Task SaveAsync(HostSettingsSecurityProvider settings, CancellationToken cancellationToken)
     {
         await settingsRepository.RemoveAsync(HostSettingsSecurityProviderDiscoverableNames.KeysToClean,
-            ApplicationName.ValvaZoAgent, cancellationToken);
+            ApplicationName.Host, cancellationToken);
 
         await settingsRepository.SetAsync("Security__0__Provider",
-            settings.Provider, ApplicationName.ValvaZoAgent, cancellationToken);
+            settings.Provider, ApplicationName.Host, cancellationToken);
 
         await settingsRepository.SetAsync("Security__0__Issuer",
-            settings.Issuer, ApplicationName.ValvaZoAgent, cancellationToken);
+            settings.Issuer, ApplicationName.Host, cancellationToken);
 
         await settingsRepository.SetAsync("Security__0__CreateTokenEndpoint",
-            settings.CreateTokenEndpoint, ApplicationName.ValvaZoAgent, cancellationToken);
+            settings.CreateTokenEndpoint, ApplicationName.Host, cancellationToken);
 
         await settingsRepository.SetAsync("Security__0__JwksEndpoint",
-            settings.JwksEndpoint, ApplicationName.ValvaZoAgent, cancellationToken);
+            settings.JwksEndpoint, ApplicationName.Host, cancellationToken);
 
         await settingsRepository.SetAsync("Security__0__ApiBaseUrl",
-            settings.ApiBaseUrl, ApplicationName.ValvaZoAgent, cancellationToken);
+            settings.ApiBaseUrl, ApplicationName.Host, cancellationToken);
 
         await settingsRepository.SetAsync("Security__0__AdminUsername",
-            settings.AdminUsername, ApplicationName.ValvaZoAgent, cancellationToken);
+            settings.AdminUsername, ApplicationName.Host, cancellationToken);
 
         await settingsRepository.SetAsync("Security__0__DisplayName",
-            settings.DisplayName, ApplicationName.ValvaZoAgent, cancellationToken);
+            settings.DisplayName, ApplicationName.Host, cancellationToken);
     }
 }

@@ -15,14 +15,14 @@ namespace ValroVo.Agent.Application.Core.HostSettings.Commands.SetSslCertificate
 /// <summary>
 /// A null Certificate clears the stored certificate settings instead of setting new ones.
 /// </summary>
-public record SetSslCertificateSettingsCommand(SslCertificateResource Certificate) : IRequest;
+public record SetSslCertificateSettingsCommand(SslCertificateResource Certificate) : IRequest<Unit>;
 
 public class SetSslCertificateSettingsHandler(
     IValidator<SslCertificateResource> validator,
     IStringLocalizer<Messages> localizer,
     IAppSettingsRepository repository,
     ICertificateLoader certificateLoader,
-    ILogger<SetSslCertificateSettingsHandler> logger) : IRequestHandler<SetSslCertificateSettingsCommand>
+    ILogger<SetSslCertificateSettingsHandler> logger) : IRequestHandler<SetSslCertificateSettingsCommand, Unit>
 {
     /// <summary>
     /// Null input clears settings; invalid input throws; valid input replaces all three certificate
@@ -83,7 +83,7 @@ public class SetSslCertificateSettingsHandler(
             "Kestrel__Certificates__Default__Password"
         ];
 
-        await repository.RemoveAsync(keysToRemove, ApplicationName.ValvaZoAgent, cancellationToken);
+        await repository.RemoveAsync(keysToRemove, ApplicationName.Host, cancellationToken);
     }
 
     private async Task SetSslCertificateSettingsAsync(
@@ -102,13 +102,13 @@ public class SetSslCertificateSettingsHandler(
 
         foreach (var (key, value) in keyValuePairs)
         {
-            await repository.SetAsync(key, value, ApplicationName.ValvaZoAgent, cancellationToken);
+            await repository.SetAsync(key, value, ApplicationName.Host, cancellationToken);
         }
     }
 
     /// <summary>
     /// Path is always written; KeyPath and Password are added only for types that use them, e.g.
-    /// PrivateWithPassword yields Path and Password.
+    /// Pfx yields Path and Password.
     /// </summary>
     private static IEnumerable<KeyValuePair<string, object>> GetKeyValuePairsByCertificateType(
         SslCertificateResource certificate,
@@ -121,13 +121,13 @@ public class SetSslCertificateSettingsHandler(
 
         switch (certificateType)
         {
-            case CertificateType.Public:
+            case CertificateType.Pem:
             {
                 keyValuePairs.Add(
                     new KeyValuePair<string, object>("Kestrel__Certificates__Default__KeyPath", certificate.KeyPath!));
                 break;
             }
-            case CertificateType.PublicWithPassword:
+            case CertificateType.EncryptedPem:
             {
                 keyValuePairs.Add(
                     new KeyValuePair<string, object>("Kestrel__Certificates__Default__KeyPath", certificate.KeyPath!));
@@ -136,7 +136,7 @@ public class SetSslCertificateSettingsHandler(
                         certificate.Password!));
                 break;
             }
-            case CertificateType.PrivateWithPassword:
+            case CertificateType.Pfx:
             {
                 keyValuePairs.Add(
                     new KeyValuePair<string, object>("Kestrel__Certificates__Default__Password",
