@@ -47,6 +47,15 @@ public class SettingsTests
     }
 
     [Fact]
+    public async Task SensitiveValuesAreMaskedWhenRead()
+    {
+        using var agent = new AgentFactory();
+        var client = agent.CreateClient();
+        await client.PutAsJsonAsync(Agent, Map(("SmtpPassword", "secret-1"), ("ConnectionStrings__Extra", "Host=x"), ("Plain", "1")));
+        Assert.Equal(Map(("SmtpPassword", "***"), ("ConnectionStrings__Extra", "***"), ("Plain", "1")), await GetAsync(client, Agent));
+    }
+
+    [Fact]
     public async Task UnknownApplicationIsNotFoundForEveryVerb()
     {
         using var agent = new AgentFactory();

@@ -105,7 +105,7 @@ public class PostgreSqlConnectionTester : BaseDatabaseProviderConnectionTester, 
         var hasSchemaCreatePermission = reader.GetBoolean(1);
         var canCreateTables =  reader.GetBoolean(3);
         var canDropTables =  reader.GetBoolean(4);
-        var canAlterTables =  reader.GetBoolean(4);
+        var canAlterTables =  reader.GetBoolean(2);
 
         return new()
         {

@@ -13,7 +13,7 @@ public class SqliteConnectionTester : IDatabaseProviderConnectionTester
         _logger = logger;
     }
 
-    public string DatabaseProvider => "SqLite";
+    public string DatabaseProvider => "Sqlite";
 
     public DatabaseProviderTestConnectionInfo? TestConnection(string connectionString)
     {
