@@ -4,8 +4,8 @@ using Microsoft.Extensions.Localization;
 using Nandel.Modules;
 using ValroVo.Agent.Application.Core;
 using ValroVo.Agent.Provider.HttpServices;
-using ValvaZo.Agent.Provider.EntityFramework;
-using ValvaZo.Agent.Provider.EntityFramework.Sqlite;
+using ValroVo.Agent.Provider.EntityFramework;
+using ValroVo.Agent.Provider.EntityFramework.Sqlite;
 using ValvaZo.Agent.Runtime.Agent.Installer.Services;
 using ValvaZo.Agent.Runtime.Agent.Installer.UserInterface;
 

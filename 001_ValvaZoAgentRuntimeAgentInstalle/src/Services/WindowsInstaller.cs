@@ -137,8 +137,8 @@ namespace ValvaZo.Agent.Runtime.Agent.Installer.Services
 
         private async Task DownloadAndInstallAsync(string targetDirectory, CancellationToken cancellationToken)
         {
-            var patch = await _updateManagerApi.GetPatchAsync(ApplicationName.Service);
-            var deployment = new AppDeployment(ApplicationName.Service, patch.Version, patch.Entrypoint)
+            var patch = await _updateManagerApi.GetPatchAsync(ApplicationName.ValroVoAgent);
+            var deployment = new AppDeployment(ApplicationName.ValroVoAgent, patch.Version, patch.Entrypoint)
             {
                 WorkDirectory = targetDirectory
             };

@@ -7,7 +7,7 @@ using Serilog;
 
 namespace ValvaZo.Agent.Runtime.Agent.Installer.UserInterface
 {
-    public partial class App : Application
+    public partial class App : System.Windows.Application
     {
         private readonly IServiceProvider _services;
 

@@ -3,7 +3,7 @@ using MediatR;
 using Microsoft.Extensions.DependencyInjection;
 using Nandel.Modules;
 using System.Diagnostics.CodeAnalysis;
-using ValvaZo.Agent.Application.Core.Common.SecurityProvider;
+using ValroVo.Agent.Application.Core.Common.SecurityProvider;
 using ValroVo.Agent.Domain.Core;
 
 namespace ValroVo.Agent.Application.Core

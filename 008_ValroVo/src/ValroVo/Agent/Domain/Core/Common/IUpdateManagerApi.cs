@@ -7,5 +7,5 @@ public interface IUpdateManagerApi
 	/// <summary>
 	/// Takes the version string as stored, or the default when nothing is deployed.
 	/// </summary>
-	Task<AppPatch?> GetPatchAsync(ApplicationName applicationName, string currentVersion);
+	Task<AppPatch?> GetPatchAsync(ApplicationName applicationName, string currentVersion = null);
 }
