@@ -4,6 +4,7 @@
 // the health path and the connector registration, shows the environment it was started with, and
 // writes its log to logs/ in its work directory, where the agent's logs routes read it.
 var builder = WebApplication.CreateBuilder(args);
+builder.Logging.ClearProviders();
 if (string.IsNullOrEmpty(builder.Configuration["URLS"]))
 {
     builder.WebHost.UseUrls("http://*:7017");

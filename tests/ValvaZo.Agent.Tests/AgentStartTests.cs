@@ -17,7 +17,7 @@ public class AgentStartTests
         foreach (var file in Directory.EnumerateFiles(AppContext.BaseDirectory, "*", SearchOption.AllDirectories))
         {
             var relative = Path.GetRelativePath(AppContext.BaseDirectory, file);
-            if (relative.StartsWith("db") || relative.StartsWith("logs")) continue;
+            if (relative.StartsWith("db") || relative.StartsWith("logs") || relative.StartsWith("deployments")) continue;
             Directory.CreateDirectory(Path.GetDirectoryName(Path.Combine(dir, relative))!);
             File.Copy(file, Path.Combine(dir, relative));
         }

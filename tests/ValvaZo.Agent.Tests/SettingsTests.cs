@@ -51,7 +51,8 @@ public class SettingsTests
     {
         using var agent = new AgentFactory();
         var client = agent.CreateClient();
-        await client.PutAsJsonAsync(Agent, Map(("SmtpPassword", "secret-1"), ("ConnectionStrings__Extra", "Host=x"), ("Plain", "1")));
+        var put = await client.PutAsJsonAsync(Agent, Map(("SmtpPassword", "secret-1"), ("ConnectionStrings__Extra", "Host=x"), ("Plain", "1")));
+        Assert.Equal(HttpStatusCode.NoContent, put.StatusCode);
         Assert.Equal(Map(("SmtpPassword", "***"), ("ConnectionStrings__Extra", "***"), ("Plain", "1")), await GetAsync(client, Agent));
     }
 
