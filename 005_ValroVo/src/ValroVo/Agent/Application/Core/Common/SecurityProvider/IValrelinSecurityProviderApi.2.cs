@@ -8,7 +8,7 @@ namespace ValroVo.Agent.Application.Core.Common.SecurityProvider;
 /// </summary>
 public partial interface IValrelinSecurityProviderApi
 {
-    [Post("")]
+    [Post("/")]
     Task<ApiResponse<CreateTokenResponse>> CreateTokenAsync([Query] CreateTokenRequest query, [Body] CreateTokenRequest body);
     [Get("")]
     Task<IApiResponse> GetUsersAsync();

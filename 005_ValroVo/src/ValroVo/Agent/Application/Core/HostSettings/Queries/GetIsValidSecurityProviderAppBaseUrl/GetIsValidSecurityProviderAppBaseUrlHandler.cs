@@ -35,6 +35,8 @@ public class GetIsValidSecurityProviderAppBaseUrlHandler(
             var response = await _apiFactory
                 .New(apiBaseUrl + ValrelinProductsUserInformationApi)
                 .GetUsersAsync();
+            // Refit keeps a transport failure in the response: rethrown, it reaches the catch below.
+            if (!response.IsReceived) throw response.Error!;
             // A 404 response means the base address does not serve the users endpoint and is
             // reported as an error message, not false.
             if (response.StatusCode == HttpStatusCode.NotFound) {
