@@ -1,3 +1,6 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text.Json;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.Hosting;
 using ValroVo.Agent.Runtime.Agent.Common.Services;
@@ -31,5 +34,26 @@ public class AgentFactory : WebApplicationFactory<UpdateSearcher>
         {
             Environment.SetEnvironmentVariable("VALROVO_ENVIRONMENT", ClosedFeed);
         }
+    }
+
+    /// <summary>
+    /// A port of 127.0.0.1 that nothing listens on, free for a server of the test.
+    /// </summary>
+    public static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    /// <summary>
+    /// The code of the agent's 400 answer.
+    /// </summary>
+    public static async Task<string> ErrorCodeAsync(HttpResponseMessage response)
+    {
+        Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
+        return (await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("code").GetString();
     }
 }

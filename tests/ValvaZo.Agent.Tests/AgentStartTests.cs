@@ -1,6 +1,4 @@
 using System.Diagnostics;
-using System.Net;
-using System.Net.Sockets;
 using Microsoft.Data.Sqlite;
 
 namespace ValvaZo.Agent.Tests;
@@ -55,10 +53,7 @@ public class AgentStartTests
 
     private static async Task<(string Id, string Log)> StartAsync(string dir)
     {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
+        var port = AgentFactory.FreePort();
 
         var startInfo = new ProcessStartInfo("dotnet", ["ValvaZo.Agent.dll", "--urls", $"http://127.0.0.1:{port}"])
         {

@@ -1,6 +1,4 @@
 using System.Diagnostics;
-using System.Net;
-using System.Net.Sockets;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Data.Sqlite;
 using ValvaZo.Agent.Domain.Core;
@@ -21,7 +19,7 @@ public class HostFixture : IAsyncLifetime
 
     public AgentFactory Agent { get; private set; }
     public HttpClient Client { get; private set; }
-    public int HostPort { get; } = FreePort();
+    public int HostPort { get; } = AgentFactory.FreePort();
 
     public virtual async Task InitializeAsync()
     {
@@ -111,15 +109,6 @@ public class HostFixture : IAsyncLifetime
         release.WaitForExit();
         Assert.Equal(0, release.ExitCode);
         return staged;
-    }
-
-    private static int FreePort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
     }
 }
 

@@ -89,7 +89,7 @@ public class HostSettingsTests(AgentFactory agent) : IClassFixture<AgentFactory>
             (await badEndpoint.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("errorDetails")[0].GetProperty("code").GetString());
 
         var closedLicenceServer = await client.PutAsJsonAsync($"{Settings}/security-provider-discoverable",
-            Discoverable(port: 8123, licenseServer: new { serverIp = "127.0.0.1", serverPort = ClosedPort() }));
+            Discoverable(port: 8123, licenseServer: new { serverIp = "127.0.0.1", serverPort = AgentFactory.FreePort() }));
         Assert.Equal(HttpStatusCode.BadRequest, closedLicenceServer.StatusCode);
         Assert.Equal("get-license-server-is-available.license-server-host-error",
             (await closedLicenceServer.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("errorDetails")[0].GetProperty("code").GetString());
@@ -99,7 +99,7 @@ public class HostSettingsTests(AgentFactory agent) : IClassFixture<AgentFactory>
     public async Task LicenceServerCheckConnectsToTheGivenPort()
     {
         var client = agent.CreateClient();
-        var closed = await client.PostAsJsonAsync($"{Settings}/license-server/is-online", new { serverIp = "127.0.0.1", serverPort = ClosedPort() });
+        var closed = await client.PostAsJsonAsync($"{Settings}/license-server/is-online", new { serverIp = "127.0.0.1", serverPort = AgentFactory.FreePort() });
         Assert.Equal(HttpStatusCode.BadRequest, closed.StatusCode);
         var error = await closed.Content.ReadFromJsonAsync<JsonElement>();
         Assert.Equal("get-license-server-is-available.license-server-host-error", error.GetProperty("code").GetString());
@@ -125,15 +125,6 @@ public class HostSettingsTests(AgentFactory agent) : IClassFixture<AgentFactory>
         licenseServer,
         publicValroVoUri = $"https://valrovo.local:{port}"
     };
-
-    private static int ClosedPort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
-    }
 
     private static (string Certificate, string Key) WriteCertificate()
     {

@@ -53,8 +53,8 @@ public class HostTests(UpdatedHostFixture host) : IClassFixture<UpdatedHostFixtu
         Assert.Equal($"{newest.WorkDirectory}/logs", await client.GetStringAsync($"api/host/deployments/{newest.Id}/logs-path"));
 
         var unknown = Guid.NewGuid();
-        Assert.Equal("get-host-logs", await ErrorCodeAsync(await client.GetAsync($"api/host/deployments/{unknown}/logs")));
-        Assert.Equal("get-host-logs-path", await ErrorCodeAsync(await client.GetAsync($"api/host/deployments/{unknown}/logs-path")));
+        Assert.Equal("get-host-logs", await AgentFactory.ErrorCodeAsync(await client.GetAsync($"api/host/deployments/{unknown}/logs")));
+        Assert.Equal("get-host-logs-path", await AgentFactory.ErrorCodeAsync(await client.GetAsync($"api/host/deployments/{unknown}/logs-path")));
     }
 
     [Fact]
@@ -69,11 +69,5 @@ public class HostTests(UpdatedHostFixture host) : IClassFixture<UpdatedHostFixtu
 
         var latest = await client.GetFromJsonAsync<JsonElement>("api/host/update-history/latest");
         Assert.Equal(deployments[0].Id, latest.GetProperty("deploymentId").GetGuid());
-    }
-
-    private static async Task<string> ErrorCodeAsync(HttpResponseMessage response)
-    {
-        Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
-        return (await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("code").GetString();
     }
 }

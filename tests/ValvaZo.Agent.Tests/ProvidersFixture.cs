@@ -1,5 +1,3 @@
-using System.Net;
-using System.Net.Sockets;
 using Microsoft.AspNetCore.Builder;
 using ValvaZo.Stubs.ErpIntegration;
 using ValvaZo.Stubs.SecurityProvider;
@@ -17,7 +15,7 @@ public class ProvidersFixture : IAsyncLifetime
 
     public string SecurityProvider { get; private set; }
     public string IntegrationSetup { get; private set; }
-    public int LicenseServerPort { get; } = ClosedPort();
+    public int LicenseServerPort { get; } = AgentFactory.FreePort();
 
     public async Task InitializeAsync()
     {
@@ -35,14 +33,5 @@ public class ProvidersFixture : IAsyncLifetime
     {
         await _securityProvider.StopAsync();
         await _erpIntegration.StopAsync();
-    }
-
-    public static int ClosedPort()
-    {
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
-        return port;
     }
 }

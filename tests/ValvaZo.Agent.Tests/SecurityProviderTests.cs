@@ -24,9 +24,9 @@ public class SecurityProviderTests(AgentFactory agent, ProvidersFixture provider
         Assert.Equal("admin", token.GetProperty("username").GetString());
 
         Assert.Equal("host-security-provider-settings-token-info",
-            await ErrorCodeAsync(await client.PostAsJsonAsync($"{Settings}/security-provider/token-info", TokenRequest("wrong"))));
+            await AgentFactory.ErrorCodeAsync(await client.PostAsJsonAsync($"{Settings}/security-provider/token-info", TokenRequest("wrong"))));
         Assert.Equal("host-security-provider-settings-jwks-endpoint",
-            await ErrorCodeAsync(await client.PostAsJsonAsync($"{Settings}/security-provider/token-info", TokenRequest("admin", jwks: "/missing"))));
+            await AgentFactory.ErrorCodeAsync(await client.PostAsJsonAsync($"{Settings}/security-provider/token-info", TokenRequest("admin", jwks: "/missing"))));
     }
 
     [Fact]
@@ -37,10 +37,10 @@ public class SecurityProviderTests(AgentFactory agent, ProvidersFixture provider
         Assert.Equal(HttpStatusCode.OK, valid.StatusCode);
         Assert.True(await valid.Content.ReadFromJsonAsync<bool>());
 
-        foreach (var apiBaseUrl in new[] { $"{providers.SecurityProvider}/other", $"http://127.0.0.1:{ProvidersFixture.ClosedPort()}" })
+        foreach (var apiBaseUrl in new[] { $"{providers.SecurityProvider}/other", $"http://127.0.0.1:{AgentFactory.FreePort()}" })
         {
             Assert.Equal("host-security-provider-settings-check-api-base",
-                await ErrorCodeAsync(await client.PostAsJsonAsync($"{Settings}/security-provider/check-api-base", new { apiBaseUrl })));
+                await AgentFactory.ErrorCodeAsync(await client.PostAsJsonAsync($"{Settings}/security-provider/check-api-base", new { apiBaseUrl })));
         }
     }
 
@@ -66,7 +66,7 @@ public class SecurityProviderTests(AgentFactory agent, ProvidersFixture provider
     [InlineData("provider", "wrong")]
     public async Task ErpIntegrationSettingsFailWithoutDiscoveryOrToken(string endpoint, string password)
     {
-        var discovery = endpoint == "provider" ? providers.SecurityProvider : $"http://127.0.0.1:{ProvidersFixture.ClosedPort()}";
+        var discovery = endpoint == "provider" ? providers.SecurityProvider : $"http://127.0.0.1:{AgentFactory.FreePort()}";
         var response = await agent.CreateClient().PostAsJsonAsync($"{Settings}/security-provider-discoverable/erp-integration-settings",
             new { discoveryEndpoint = $"{discovery}/.well-known/openid-configuration", username = "admin", password });
         Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
@@ -81,10 +81,4 @@ public class SecurityProviderTests(AgentFactory agent, ProvidersFixture provider
         username = "admin",
         password
     };
-
-    private static async Task<string> ErrorCodeAsync(HttpResponseMessage response)
-    {
-        Assert.Equal(HttpStatusCode.BadRequest, response.StatusCode);
-        return (await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("code").GetString();
-    }
 }
