@@ -23,16 +23,16 @@ public class HostFixture : IAsyncLifetime
 
     public virtual async Task InitializeAsync()
     {
-        ClearDeployments();
-        Publish("1.0.0");
-        _feed = UpdateFeedServer.Create(["--urls", "http://127.0.0.1:0", "--Releases", _feedReleases]);
-        await _feed.StartAsync();
-
         using (var setup = new AgentFactory())
         {
             await setup.CreateClient().PutAsJsonAsync("api/agent/v1/applications/valrovo-core/settings",
                 new Dictionary<string, string> { ["URLS"] = $"http://127.0.0.1:{HostPort}" });
         }
+
+        ClearDeployments();
+        Publish("1.0.0");
+        _feed = UpdateFeedServer.Create(["--urls", "http://127.0.0.1:0", "--Releases", _feedReleases]);
+        await _feed.StartAsync();
 
         Agent = new AgentFactory { Feed = _feed.Urls.Single() };
         Client = Agent.CreateClient();
@@ -41,7 +41,7 @@ public class HostFixture : IAsyncLifetime
 
     public async Task DisposeAsync()
     {
-        Agent.Dispose();
+        Agent?.Dispose();
         await _feed.StopAsync();
         ClearDeployments();
     }
