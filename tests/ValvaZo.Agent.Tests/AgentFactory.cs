@@ -2,7 +2,9 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text.Json;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
+using ValroVo.Agent.Domain.Core.Host.Services;
 using ValroVo.Agent.Runtime.Agent.Common.Services;
 
 // The agent keeps one database beside its binaries: tests take turns with it.
@@ -20,6 +22,8 @@ public class AgentFactory : WebApplicationFactory<UpdateSearcher>
 
     public string Feed { get; init; } = ClosedFeed;
 
+    private IHost _host;
+
     /// <summary>
     /// The agent reads its feed address from the environment while Program.Main builds it.
     /// </summary>
@@ -28,12 +32,26 @@ public class AgentFactory : WebApplicationFactory<UpdateSearcher>
         Environment.SetEnvironmentVariable("VALROVO_ENVIRONMENT", Feed);
         try
         {
-            return base.CreateHost(builder);
+            return _host = base.CreateHost(builder);
         }
         finally
         {
             Environment.SetEnvironmentVariable("VALROVO_ENVIRONMENT", ClosedFeed);
         }
+    }
+
+    /// <summary>
+    /// Stops the Host that the agent runs before the agent stops: otherwise the factory's stop and
+    /// Program.Main's own stop it twice at once.
+    /// </summary>
+    public override async ValueTask DisposeAsync()
+    {
+        if (_host is not null)
+        {
+            await _host.Services.GetRequiredService<IHostManager>().StopAsync(CancellationToken.None);
+            _host = null;
+        }
+        await base.DisposeAsync();
     }
 
     /// <summary>

@@ -41,9 +41,15 @@ public class HostFixture : IAsyncLifetime
 
     public async Task DisposeAsync()
     {
-        Agent?.Dispose();
-        await _feed.StopAsync();
-        ClearDeployments();
+        try
+        {
+            Agent?.Dispose();
+            await _feed.StopAsync();
+        }
+        finally
+        {
+            ClearDeployments();
+        }
     }
 
     /// <summary>

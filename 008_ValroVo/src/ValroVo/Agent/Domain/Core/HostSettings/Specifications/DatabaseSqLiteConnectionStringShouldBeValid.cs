@@ -7,7 +7,7 @@ public class DatabaseSqLiteConnectionStringShouldBeValid: ISpecification<ValvaZo
 {
     public bool IsSatisfiedBy(ValvaZo.Agent.Domain.Core.HostSettings.ValueObjects.Database instance)
     {
-        // Only an exact "SqLite" match is checked. Every other provider passes here.
+        // Only an exact "Sqlite" match is checked. Every other provider passes here.
         if (instance.Provider != "Sqlite") return true;
         
         if (string.IsNullOrEmpty(instance.ConnectionString)) return false;
