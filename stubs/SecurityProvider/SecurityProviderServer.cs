@@ -1,6 +1,6 @@
 // Stand-in for the security provider, a sign-in service that is not rebuilt here: a plain server
 // with what the agent's own code calls. A discovery document; a token endpoint for the password
-// grant (credentials in the query, as the agent sends them) answering a JWT whose issuer is its own
+// grant (credentials in the JSON body, as the agent sends them; none in the URL) answering a JWT whose issuer is its own
 // and whose subject is the user; the JWKS of its signing key; the users route that the API-base
 // check calls; and, for a valid token, the licence-info route (licence-server settings pointing at
 // 127.0.0.1) and the integrations route (the ERP integration set-up address).
@@ -53,9 +53,10 @@ public static class SecurityProviderServer
             ["business_objects_connector_uri"] = settings["ConnectorUri"] ?? $"{Base(request)}/connectors"
         });
 
-        app.MapPost("/token", (HttpRequest request, string grant_type, string username, string password) =>
+        app.MapPost("/token", (HttpRequest request, TokenRequest body) =>
         {
-            if (grant_type != "password" || !users.TryGetValue(username ?? "", out var expected) || expected != password)
+            var (grant_type, username, password) = body;
+            if (request.QueryString.HasValue || grant_type != "password" || !users.TryGetValue(username ?? "", out var expected) || expected != password)
             {
                 return Results.BadRequest(new { error = "invalid_grant" });
             }
@@ -80,4 +81,6 @@ public static class SecurityProviderServer
 
         return app;
     }
+
+    public record TokenRequest(string grant_type, string username, string password);
 }

@@ -31,11 +31,9 @@ public class SecurityProviderDiscoveryApi(HttpClient httpClient, IStringLocalize
         {
             var document = (await httpClient.GetFromJsonAsync<DiscoveryDocument>(discoveryUrl, cancellationToken))!;
 
-            // O token é pedido como no teste de token: credenciais na query e no corpo.
+            // O token é pedido como no teste de token: credenciais no corpo.
             var tokenRequest = new CreateTokenRequest(username, password);
-            var tokenUri = $"{document.TokenEndpoint}?grant_type={tokenRequest.GrantType}" +
-                           $"&username={Uri.EscapeDataString(username)}&password={Uri.EscapeDataString(password)}";
-            using var response = await httpClient.PostAsJsonAsync(tokenUri, tokenRequest, cancellationToken);
+            using var response = await httpClient.PostAsJsonAsync(document.TokenEndpoint, tokenRequest, cancellationToken);
             response.EnsureSuccessStatusCode();
             var token = (await response.Content.ReadFromJsonAsync<CreateTokenResponse>(cancellationToken))!;
             var jwt = token.GetSecurityToken();

@@ -9,7 +9,7 @@ namespace ValroVo.Agent.Application.Core.Common.SecurityProvider;
 public partial interface IValrelinSecurityProviderApi
 {
     [Post("/")]
-    Task<ApiResponse<CreateTokenResponse>> CreateTokenAsync([Query] CreateTokenRequest query, [Body] CreateTokenRequest body);
+    Task<ApiResponse<CreateTokenResponse>> CreateTokenAsync([Body] CreateTokenRequest body, CancellationToken cancellationToken);
     [Get("")]
     Task<IApiResponse> GetUsersAsync();
 }

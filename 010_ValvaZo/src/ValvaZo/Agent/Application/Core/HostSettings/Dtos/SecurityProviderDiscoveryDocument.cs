@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using System.Text;
-using System.Web;
 using ValvaZo.Agent.Application.Core.Common.SecurityProvider;
 
 namespace ValvaZo.Agent.Application.Core.HostSettings.Dtos
@@ -14,14 +13,8 @@ namespace ValvaZo.Agent.Application.Core.HostSettings.Dtos
 
         public HttpRequestMessage CreateTokenRequest(CreateTokenRequest payload)
         {
-            var queryParams = new string[]
-            {
-                $"grant_type={HttpUtility.UrlEncode(payload.GrantType)}",
-                $"username={HttpUtility.UrlEncode(payload.Username)}",
-                $"password={HttpUtility.UrlEncode(payload.Password)}"
-            };
-
-            var url = new Uri($"{TokenEndpoint}?{string.Join("&", queryParams)}");
+            // The credentials travel in the body only, never in the URL.
+            var url = new Uri(TokenEndpoint);
 
             var serializedPayload = JsonConvert.SerializeObject(payload, s_jsonSerializerSettings);
 

@@ -47,7 +47,7 @@ public class GetSecurityProviderTokenInfoHandler : IRequestHandler<GetSecurityPr
             
             var response = await _apiFactory
                 .New(request.CreateTokenUrl)
-                .CreateTokenAsync(createTokenRequest, createTokenRequest);
+                .CreateTokenAsync(createTokenRequest, cancellationToken);
 
             if (!response.IsSuccessStatusCode)
             {

@@ -40,7 +40,7 @@ public class GetSecurityProviderTokenInfoHandler : IRequestHandler<GetSecurityPr
             }
             
             var api = _apiFactory.New(request.CreateTokenUrl);
-            var result = await api.CreateTokenAsync(createTokenRequest, createTokenRequest);
+            var result = await api.CreateTokenAsync(createTokenRequest, cancellationToken);
             
             if (!result.IsSuccessStatusCode)
             {

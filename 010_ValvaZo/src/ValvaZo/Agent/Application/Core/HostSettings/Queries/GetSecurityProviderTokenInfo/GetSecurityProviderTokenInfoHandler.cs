@@ -75,7 +75,7 @@ public class GetSecurityProviderTokenInfoHandler : IRequestHandler<GetSecurityPr
 
                 var createTokenResponse =
                     await _apiFactory.New(request.CreateTokenUrl)
-                        .CreateTokenAsync(createTokenRequest, createTokenRequest);
+                        .CreateTokenAsync(createTokenRequest, cancellationToken);
 
                 if (!createTokenResponse.IsSuccessStatusCode)
                 {
