@@ -18,7 +18,7 @@ Directory.CreateDirectory("logs");
 void Log(string message) => File.AppendAllText(Path.Combine("logs", $"host-{DateTime.Now:yyyyMMdd}.txt"),
     $"[{DateTime.Now:yyyy-MM-dd HH:mm:ss}] {message}{Environment.NewLine}");
 
-app.Lifetime.ApplicationStarted.Register(() => Log($"Host {version} ouvindo em {string.Join(", ", app.Urls)}"));
+app.Lifetime.ApplicationStarted.Register(() => Log($"Host {version} em execução, ouvindo em {string.Join(", ", app.Urls)}"));
 
 app.MapGet("/_/health/readiness", () => version);
 app.MapGet("/_/environment", () => Environment.GetEnvironmentVariables());

@@ -65,12 +65,14 @@ public class DatabaseProviderTests(AgentFactory agent) : IClassFixture<AgentFact
     {
         var report = await IsOnlineAsync("PostgreSQL", Postgres);
         Assert.Equal("Success", report["canOpenConnection"]);
+        Assert.All((await IsOnlineAsync("Sqlite", "Data Source=:memory:")).Values, status => Assert.Equal("Success", status));
     }
 
     [Theory]
     [InlineData("PostgreSQL", "{postgres};Password=wrong")]
     [InlineData("SqlServer", "Server=127.0.0.1,9;Database=agent;User Id=agent;Password=agent;Connect Timeout=3")]
     [InlineData("Oracle", "Data Source=127.0.0.1:9/agent;User Id=agent;Password=agent;Connection Timeout=3")]
+    [InlineData("Sqlite", "Data Source=/missing-folder/agent.sqlite")]
     public async Task IsOnlineFailsEveryCheckWhenNoConnectionOpens(string provider, string connectionString)
     {
         var report = await IsOnlineAsync(provider, connectionString.Replace("{postgres}", Postgres));

@@ -3,6 +3,7 @@ using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text.Json;
+using ValvaZo.Agent.Domain.Core;
 
 namespace ValvaZo.Agent.Tests;
 
@@ -59,7 +60,7 @@ public class HostSettingsTests(AgentFactory agent) : IClassFixture<AgentFactory>
         var client = agent.CreateClient();
         var (certificate, key) = WriteCertificate();
         var put = await client.PutAsJsonAsync($"{Settings}/security-provider-discoverable",
-            Discoverable(port: 8123, sslCertificate: new { path = certificate, keyPath = key }));
+            Discoverable(port: 8123, sslCertificate: new { path = certificate, keyPath = key }, publicValroVoUri: "http://valrovo.local"));
         Assert.Equal(HttpStatusCode.NoContent, put.StatusCode);
 
         var read = await client.GetFromJsonAsync<JsonElement>($"{Settings}/security-provider-discoverable");
@@ -70,7 +71,7 @@ public class HostSettingsTests(AgentFactory agent) : IClassFixture<AgentFactory>
         Assert.Equal(8123, read.GetProperty("port").GetInt32());
         Assert.Equal(certificate, read.GetProperty("sslCertificate").GetProperty("path").GetString());
         Assert.Equal(key, read.GetProperty("sslCertificate").GetProperty("keyPath").GetString());
-        Assert.Equal("https://valrovo.local:8123", read.GetProperty("publicValroVoUri").GetString());
+        Assert.Equal("https://valrovo.local", read.GetProperty("publicValroVoUri").GetString());
 
         var host = await client.GetFromJsonAsync<Dictionary<string, string>>(HostSettings);
         Assert.Equal("https://*:8123", host["URLS"]);
@@ -96,6 +97,25 @@ public class HostSettingsTests(AgentFactory agent) : IClassFixture<AgentFactory>
     }
 
     [Fact]
+    public async Task CertificatePasswordIsKeptOutOfTheLog()
+    {
+        var marker = Guid.NewGuid().ToString();
+        var put = await agent.CreateClient().PutAsJsonAsync($"{Settings}/security-provider-discoverable",
+            Discoverable(port: 8123, sslCertificate: new { path = $"/{marker}/cert.pfx", password = $"senha-{marker}" }));
+        Assert.Equal(HttpStatusCode.BadRequest, put.StatusCode);
+
+        var log = "";
+        for (var attempt = 0; attempt < 20 && !log.Contains($"/{marker}/cert.pfx"); attempt++)
+        {
+            await Task.Delay(500);
+            log = string.Concat(Directory.GetFiles(AgentInstance.GetPath("logs")).Select(file =>
+                new StreamReader(new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)).ReadToEnd()));
+        }
+        Assert.Contains($"/{marker}/cert.pfx", log);
+        Assert.DoesNotContain($"senha-{marker}", log);
+    }
+
+    [Fact]
     public async Task LicenceServerCheckConnectsToTheGivenPort()
     {
         var client = agent.CreateClient();
@@ -114,7 +134,7 @@ public class HostSettingsTests(AgentFactory agent) : IClassFixture<AgentFactory>
     }
 
     private static object Discoverable(int port, object sslCertificate = null, object licenseServer = null,
-        string discoveryEndpoint = "http://127.0.0.1:5100/.well-known/openid-configuration") => new
+        string discoveryEndpoint = "http://127.0.0.1:5100/.well-known/openid-configuration", string publicValroVoUri = null) => new
     {
         issuer = "http://127.0.0.1:5100",
         adminUsername = "admin",
@@ -123,7 +143,7 @@ public class HostSettingsTests(AgentFactory agent) : IClassFixture<AgentFactory>
         port,
         sslCertificate,
         licenseServer,
-        publicValroVoUri = $"https://valrovo.local:{port}"
+        publicValroVoUri = publicValroVoUri ?? $"https://valrovo.local:{port}"
     };
 
     private static (string Certificate, string Key) WriteCertificate()

@@ -49,7 +49,7 @@ public class HostTests(UpdatedHostFixture host) : IClassFixture<UpdatedHostFixtu
         Assert.Equal(["1.1.0", "1.0.0"], deployments.Select(deployment => deployment.Version));
 
         var newest = deployments[0];
-        Assert.Contains("Host 1.1.0", await client.GetStringAsync($"api/host/deployments/{newest.Id}/logs"));
+        Assert.Contains("Host 1.1.0 em execução", await client.GetStringAsync($"api/host/deployments/{newest.Id}/logs"));
         Assert.Equal($"{newest.WorkDirectory}/logs", await client.GetStringAsync($"api/host/deployments/{newest.Id}/logs-path"));
 
         var unknown = Guid.NewGuid();

@@ -35,6 +35,7 @@ public class UpdateTests(HostFixture host) : IClassFixture<HostFixture>
 
         var kept = await host.DeploymentsAsync();
         Assert.Equal(["1.3.0", "1.2.0", "1.1.0"], kept.Select(deployment => deployment.Version));
+        Assert.Equal("get-host-logs", await AgentFactory.ErrorCodeAsync(await client.GetAsync($"api/host/deployments/{kept[0].Id}/logs")));
         Assert.False(Directory.Exists(first.WorkDirectory));
     }
 }

@@ -3,7 +3,7 @@ using System.Text.Json;
 namespace ValroVo.Agent.Application.Core.Common.Dtos
 {
     /// <summary>
-    /// Settings as received from JSON, with JSON scalars turned into plain strings, ints and
+    /// Settings as received from JSON, with JSON scalars turned into plain strings, numbers and
     /// booleans.
     /// </summary>
     public record UpdateSettingsData
@@ -46,13 +46,13 @@ namespace ValroVo.Agent.Application.Core.Common.Dtos
         }
 
         /// <summary>
-        /// Numbers are read as Int32, so decimals or values outside Int32 throw; objects, arrays
-        /// and JSON null become null.
+        /// Numbers are read as Int32 when they fit, else as double; objects, arrays and JSON null
+        /// become null.
         /// </summary>
         private static object? GetStrongType(JsonElement jsonElement) => jsonElement.ValueKind switch
         {
             JsonValueKind.String => jsonElement.GetString(),
-            JsonValueKind.Number => jsonElement.GetInt32(),
+            JsonValueKind.Number => jsonElement.TryGetInt32(out var number) ? (object)number : jsonElement.GetDouble(),
             JsonValueKind.True or JsonValueKind.False => jsonElement.GetBoolean(),
             _ => null
         };

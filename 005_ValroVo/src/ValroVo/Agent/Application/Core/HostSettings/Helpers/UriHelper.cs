@@ -28,6 +28,10 @@ public static class UriHelper
             Scheme = useHttps ? Uri.UriSchemeHttps : Uri.UriSchemeHttp
         };
 
+        // A default port follows the new scheme (80 for http, 443 for https).
+        if (new UriBuilder(uri).Uri.IsDefaultPort)
+            uriBuilder.Port = -1;
+
         return uriBuilder.Uri.AbsoluteUri.TrimEnd('/');
     }
 }

@@ -21,12 +21,20 @@ public class SqliteConnectionTester : IDatabaseProviderConnectionTester
         {
             using var connection = new SqliteConnection(connectionString);
             connection.Open();
-            return null;
+            // The file opened, so it exists and its tables are the user's to manage.
+            return new DatabaseProviderTestConnectionInfo
+            {
+                CanOpenConnection = DatabaseProviderTestConnectionInfoStatus.Success,
+                DatabaseExists = DatabaseProviderTestConnectionInfoStatus.Success,
+                CanCreateTables = DatabaseProviderTestConnectionInfoStatus.Success,
+                CanDropTables = DatabaseProviderTestConnectionInfoStatus.Success,
+                CanAlterTables = DatabaseProviderTestConnectionInfoStatus.Success
+            };
         }
         catch (Exception ex)
         {
             _logger.LogWarning(ex, "Ocorreu algum erro ao se conectar com o Sqlite");
         }
-        return null;
+        return new DatabaseProviderTestConnectionInfo();
     }
 }

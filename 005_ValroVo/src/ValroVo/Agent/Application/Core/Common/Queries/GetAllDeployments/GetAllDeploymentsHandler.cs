@@ -24,7 +24,7 @@ namespace ValroVo.Agent.Application.Core.Common.Queries.GetAllDeployments
             
             // An empty PredicateBuilder predicate stands as a match-all, so with no filter every
             // deployment is returned.
-            var predicate = PredicateBuilder.New<AppDeployment>();
+            var predicate = PredicateBuilder.New<AppDeployment>(true);
 
             // The application filter is added only when one is given; a null Application means all
             // applications.

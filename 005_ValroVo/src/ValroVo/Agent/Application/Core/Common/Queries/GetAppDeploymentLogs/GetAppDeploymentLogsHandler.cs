@@ -52,13 +52,12 @@ public class GetAppDeploymentLogsHandler : IRequestHandler<GetAppDeploymentLogsQ
     private static async Task<OneOf<string, ErrorMessage>> GetLastFileLogAsync(
         string directory, CancellationToken cancellationToken)
     {
-        // GetFiles throws if the folder does not exist; only an empty folder reaches the error
-        // result below.
+        // A missing folder counts as an empty one and reaches the error result below.
         var directoryInfo = new DirectoryInfo(directory);
 
         // The newest file is chosen by creation time, not by write time or name; MaxBy returns
         // null when there are no .txt files.
-        var lastFileLog = directoryInfo.GetFiles("*.txt")
+        var lastFileLog = (directoryInfo.Exists ? directoryInfo.GetFiles("*.txt") : [])
             .MaxBy(p => p.CreationTime);
 
         if (lastFileLog == null)
@@ -70,15 +69,14 @@ public class GetAppDeploymentLogsHandler : IRequestHandler<GetAppDeploymentLogsQ
             };
         }
 
-        await using var log = lastFileLog.Open(FileMode.Open, FileAccess.Read);
+        await using var log = lastFileLog.Open(FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
         
         // The file is read in one buffer sized to its length, so the cast to int limits it to
         // about 2 GB.
         var buffer = new byte[log.Length];
         await log.ReadAsync(buffer.AsMemory(0, (int)log.Length), cancellationToken);
 
-        // ASCII decoding turns every non-ASCII byte into '?', so accented log text comes back
-        // altered.
-        return System.Text.Encoding.ASCII.GetString(buffer);
+        // The log is read as UTF-8, so accented text comes back as written.
+        return System.Text.Encoding.UTF8.GetString(buffer);
     }
 }

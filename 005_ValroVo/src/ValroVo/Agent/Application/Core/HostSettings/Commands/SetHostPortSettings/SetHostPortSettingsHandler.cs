@@ -13,7 +13,9 @@ public class SetHostPortSettingsHandler(
 {
 	public async Task<Unit> Handle(SetHostPortSettingsCommand request, CancellationToken cancellationToken)
 	{
-		logger.LogInformation("Comando para configuração da porta do Host recebido: {@Request}", request);
+		// The certificate password is left out of the log.
+		logger.LogInformation("Comando para configuração da porta do Host recebido: {@Request}",
+			request with { Certificate = request.Certificate is null ? null : request.Certificate with { Password = null } });
 		
 		// https is chosen only when the certificate can actually be loaded. A missing or
 		// unloadable certificate falls back to http.

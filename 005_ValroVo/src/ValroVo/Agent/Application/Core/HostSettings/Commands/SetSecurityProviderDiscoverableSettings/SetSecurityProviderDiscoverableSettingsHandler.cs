@@ -32,7 +32,8 @@ public class SetSecurityProviderDiscoverableSettingsHandler(
 		logger.LogInformation(
 			"Comando de configurar o provedor de segurança do Host: {NewLine}{@Request}",
 			Environment.NewLine,
-			request);
+			// The SSL certificate password is left out of the log.
+			request with { Data = request.Data with { SslCertificate = request.Data.SslCertificate is null ? null : request.Data.SslCertificate with { Password = null } } });
 			
 		// Nothing is written when validation fails. Each failure is returned as an ErrorDetailed
 		// with its code and message.

@@ -36,7 +36,7 @@ public class GetSecurityProviderSettingsHandler : IRequestHandler<GetSecurityPro
     public async Task<OneOf<SecurityProviderSettingsResource, ErrorMessage>> Handle(GetSecurityProviderSettingsQuery request, CancellationToken cancellationToken)
     {
         _logger.LogInformation("Query de busca das configurações do provedor de segurança do Host : {NewLine}{@Request}", Environment.NewLine, request);
-        var settings = await _settingsRepository.GetManyByNameAsync(s_settingsNames, ApplicationName.ValvaZoAgent, cancellationToken);
+        var settings = await _settingsRepository.GetManyByNameAsync(s_settingsNames, ApplicationName.Host, cancellationToken);
 
         return new SecurityProviderSettingsResource
         {

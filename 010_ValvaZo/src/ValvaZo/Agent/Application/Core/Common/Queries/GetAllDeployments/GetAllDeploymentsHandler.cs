@@ -31,9 +31,9 @@ namespace ValvaZo.Agent.Application.Core.Common.Queries.GetAllDeployments
             _logger.LogInformation("Query de busca de por todos deployments recebida: {0}{1}",
                 System.Environment.NewLine, JsonConvert.SerializeObject(request, Formatting.Indented));
 
-            // PredicateBuilder.New with no argument starts as a match-all predicate until the
+            // PredicateBuilder.New(true) starts as a match-all predicate until the
             // first And, so no filter means every deployment.
-            var preconditions = PredicateBuilder.New<AppDeployment>();
+            var preconditions = PredicateBuilder.New<AppDeployment>(true);
 
             // The application filter is added only when one is given; otherwise all applications
             // are listed.

@@ -52,12 +52,10 @@ public class GetAppDeploymentLogsHandler : IRequestHandler<GetAppDeploymentLogsQ
 
     private async Task<OneOf<string, ErrorMessage>> GetLastFileLogAsync(string directory, CancellationToken cancellationToken)
     {
-        // DirectoryInfo.GetFiles throws if the folder does not exist; only an existing but empty
-        // folder reaches the error result below.
+        // A missing folder counts as an empty one and reaches the error result below.
         var dir = new DirectoryInfo(directory);
 
-        FileInfo? log = dir
-            .GetFiles("*.txt")
+        FileInfo? log = (dir.Exists ? dir.GetFiles("*.txt") : [])
             .OrderByDescending(p => p.CreationTime)
             .FirstOrDefault();
 
@@ -70,7 +68,7 @@ public class GetAppDeploymentLogsHandler : IRequestHandler<GetAppDeploymentLogsQ
             };
         }
 
-        await using var fs = log.Open(FileMode.Open, FileAccess.Read);
+        await using var fs = log.Open(FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
         
         // The whole file is loaded into memory; the cast to int limits this to files under 2 GB.
         byte[] buffer = new byte[fs.Length];
@@ -79,8 +77,7 @@ public class GetAppDeploymentLogsHandler : IRequestHandler<GetAppDeploymentLogsQ
         // zero bytes in the buffer.
         await fs.ReadAsync(buffer.AsMemory(0, (int) fs.Length), cancellationToken);
 
-        // ASCII decoding turns every byte above 127 into '?', so accented characters in the log do
-        // not come through.
-        return Encoding.ASCII.GetString(buffer);
+        // The log is read as UTF-8, so accented characters come through as written.
+        return Encoding.UTF8.GetString(buffer);
     }
 }

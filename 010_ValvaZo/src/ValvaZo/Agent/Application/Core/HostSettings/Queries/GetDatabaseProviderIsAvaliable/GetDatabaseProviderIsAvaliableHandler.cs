@@ -235,8 +235,8 @@ namespace ValvaZo.Agent.Application.Core.HostSettings.Queries.GetDatabaseProvide
             // The columns are read by index 0 to 5 in this order. HAS_PERMS_BY_NAME returns 1 or
             // 0, so "&" and "|" act as a logical AND and OR. For example, 1 & 0 = 0, and (0) |
             // IS_MEMBER('db_ddlAdmin') = 1 for a ddl admin. The permission checks on
-            // "__EFMigrationsHistory" come out as 0 or NULL when that table is absent, and the
-            // status helpers below treat the absent case separately.
+            // "__EFMigrationsHistory" are NULL when that table is absent, so ISNULL folds them to
+            // 0; the status helpers below treat the absent case separately.
             command.CommandText = @"
                 SELECT
                     (CASE WHEN DB_ID() IS NOT NULL THEN 1 ELSE 0 END) as [CURRENT_DATABASE_EXISTS], 
@@ -244,10 +244,10 @@ namespace ValvaZo.Agent.Application.Core.HostSettings.Queries.GetDatabaseProvide
 	                (CASE WHEN OBJECT_ID(N'' + DB_NAME() + '.' + SCHEMA_NAME() + '.__EFMigrationsHistory', N'U') IS NOT NULL THEN 1 ELSE 0 END) as [MIGRATION_TABLE_EXISTS],
 	                HAS_PERMS_BY_NAME(DB_NAME(), 'DATABASE', 'CREATE TABLE') &
 	                HAS_PERMS_BY_NAME(SCHEMA_NAME(), 'SCHEMA', 'ALTER') as [CAN_CREATE_TABLES],
-                    ((HAS_PERMS_BY_NAME(SCHEMA_NAME() + '.__EFMigrationsHistory' ,'OBJECT', 'control') &
+                    ((ISNULL(HAS_PERMS_BY_NAME(SCHEMA_NAME() + '.__EFMigrationsHistory' ,'OBJECT', 'control'), 0) &
 	                HAS_PERMS_BY_NAME(SCHEMA_NAME(), 'SCHEMA', 'ALTER')) |
 					IS_MEMBER('db_ddlAdmin')) as [CAN_DROP_TABLES],
-	                HAS_PERMS_BY_NAME(SCHEMA_NAME() + '.__EFMigrationsHistory', 'OBJECT', 'ALTER') &
+	                ISNULL(HAS_PERMS_BY_NAME(SCHEMA_NAME() + '.__EFMigrationsHistory', 'OBJECT', 'ALTER'), 0) &
 	                HAS_PERMS_BY_NAME(SCHEMA_NAME(), 'SCHEMA', 'ALTER') as [CAN_ALTER_TABLES]";
             return command;
         }
@@ -622,11 +622,19 @@ namespace ValvaZo.Agent.Application.Core.HostSettings.Queries.GetDatabaseProvide
                 // than the syntax of the string.
                 using var conn = new SqliteConnection(connectionString);
                 conn.Open();
-                return null;
+                return new DatabaseProviderTestConnectionInfo
+                {
+                    CanAlterTables = DatabaseProviderTestConnectionInfoStatus.Ok,
+                    CanCreateTables = DatabaseProviderTestConnectionInfoStatus.Ok,
+                    CanDropTables = DatabaseProviderTestConnectionInfoStatus.Ok,
+                    CanOpenConnection = DatabaseProviderTestConnectionInfoStatus.Ok,
+                    DatabaseExists = DatabaseProviderTestConnectionInfoStatus.Ok
+                };
             }
             catch
             {
-                return null;
+                // The file could not be opened, so every status stays at its default.
+                return new DatabaseProviderTestConnectionInfo();
             }
         }
     }
