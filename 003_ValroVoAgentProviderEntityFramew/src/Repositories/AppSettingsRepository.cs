@@ -44,13 +44,13 @@ namespace ValroVo.Agent.Provider.EntityFramework.Repositories
         }
 
         /// <summary>
-        /// Rows stay tracked here, so a later SaveChanges can write the decrypted value back over
-        /// the encrypted one.
+        /// Rows are read with AsNoTracking, so a later SaveChanges cannot write the decrypted value
+        /// back over the encrypted one.
         /// </summary>
         public async Task<IEnumerable<AppSettings>> GetManyByNameAsync(IEnumerable<string> settings, ApplicationName applicationName, CancellationToken cancellationToken)
         {
             var toQuery = settings.ToArray();
-            return await DbSet.Where(x => x.Application == applicationName)
+            return await DbSet.AsNoTracking().Where(x => x.Application == applicationName)
                 .Where(x => toQuery.Contains(x.Name))
                 .Select(appSetting => DecryptConnectionString(appSetting))
                 .ToListAsync(cancellationToken);
@@ -59,7 +59,7 @@ namespace ValroVo.Agent.Provider.EntityFramework.Repositories
         public async Task<AppSettings> GetByNameAsync(string name, ApplicationName applicationName, CancellationToken cancellationToken)
         {
             // Returns null when no row matches; DecryptConnectionString passes null through.
-            return DecryptConnectionString(await DbSet.Where(x => x.Application == applicationName)
+            return DecryptConnectionString(await DbSet.AsNoTracking().Where(x => x.Application == applicationName)
                 .Where(x => x.Name == name).FirstOrDefaultAsync(cancellationToken));
         }
 
