@@ -9,7 +9,7 @@ public class AppSettingsConfiguration : IEntityTypeConfiguration<AppSettings>
 {
     private static readonly JsonSerializerSettings JsonSettings = new()
     {
-        TypeNameHandling = TypeNameHandling.All,
+        TypeNameHandling = TypeNameHandling.None,
         NullValueHandling = NullValueHandling.Ignore,
     };
     

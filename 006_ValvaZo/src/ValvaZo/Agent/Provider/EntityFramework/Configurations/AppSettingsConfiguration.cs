@@ -11,7 +11,7 @@ namespace ValvaZo.Agent.Provider.EntityFramework.Configurations
         private static readonly JsonSerializerSettings JsonSettings = new JsonSerializerSettings
         {
             NullValueHandling = NullValueHandling.Ignore,
-            TypeNameHandling = TypeNameHandling.All
+            TypeNameHandling = TypeNameHandling.None
         };
 
         public void Configure(EntityTypeBuilder<AppSettings> builder)
