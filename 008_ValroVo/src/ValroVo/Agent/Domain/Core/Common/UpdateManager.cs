@@ -74,9 +74,9 @@ public class UpdateManager : IUpdateManager
 
 	private async Task UndeployOldDeploymentsAsync(ApplicationName applicationName, CancellationToken cancellationToken)
 	{
-		// Runs after the new deployment is stored, so it is newest by CreatedAt and skipped; with
-		// a keep count of 3, skipping 2 leaves the newest two, and everything from the third
-		// onward is undeployed.
+		// Runs before the new deployment is saved, so the query returns only the older ones; with
+		// a keep count of 3, skipping 2 leaves the newest two beside the new one, and everything
+		// from the third onward is undeployed.
 		var toUndeployDeployments = (await _deploymentRepository
 			.GetAllAsync(x => x.Application == applicationName, cancellationToken))
 			.OrderByDescending(x => x.CreatedAt)
