@@ -19,6 +19,7 @@ public class HostAppBaseUriResolver : IHostAppBaseUriResolver
     private readonly IAppSettingsRepository _repository;
     private readonly ILogger<HostAppBaseUriResolver> _logger;
     private Uri? _baseUri = null;
+    private ApplicationName? _baseUriApplication = null;
 
     public HostAppBaseUriResolver(IAppSettingsRepository repository, ILogger<HostAppBaseUriResolver> logger)
     {
@@ -36,9 +37,9 @@ public class HostAppBaseUriResolver : IHostAppBaseUriResolver
 
     private async Task<Uri> GetBaseUriAsync(ApplicationName applicationName)
     {
-        // The first resolved address is cached for the lifetime of this instance, whatever
-        // applicationName later calls pass.
-        if (_baseUri is not null)
+        // The resolved address is cached for the lifetime of this instance, for the application
+        // it was resolved for; a call for another application resolves its own settings.
+        if (_baseUri is not null && _baseUriApplication == applicationName)
             return _baseUri;
 
         // Carregar um appSetting específico
@@ -53,6 +54,7 @@ public class HostAppBaseUriResolver : IHostAppBaseUriResolver
         // Modificar o host_url para que o url final contenha o hostname e porta antiga, se houver.
         string baseUri = Regex.Replace(hostUrl, @"^(http+s?://)([^:/]*)(:?\d*)$", "${1}" + hostName + "${3}", RegexOptions.None, TimeSpan.FromSeconds(1));
         _baseUri = new Uri(baseUri);
+        _baseUriApplication = applicationName;
         return _baseUri;
     }
 
