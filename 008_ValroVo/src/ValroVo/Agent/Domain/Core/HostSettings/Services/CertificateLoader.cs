@@ -27,10 +27,9 @@ public class CertificateLoader : ICertificateLoader
         if (string.IsNullOrEmpty(path))
             return default;
 
-        // An empty path returns null above, while a non-empty path that fails every format throws
-        // instead of returning null.
+        // An empty path returns null above, and so does a non-empty path that fails every format.
         if (!TryLoadAnyCertificate(path, keyPath, password, out X509Certificate2? cert, out ValueObjects.CertificateType certificateType))
-            throw new InvalidOperationException("Não foi possível obter o tipo do certificado pois seu carregamento falhou.");
+            return default;
 
         LogCertificateValidation(cert!);
         return certificateType;
