@@ -25,8 +25,14 @@ public class DeploymentManager : IDeploymentManager
 
         _logger.LogInformation("Iniciando extração de arquivos para o deploy {Deployment}", deployment);
         var targetDirectory = GetTargetDirectory(deployment);
-        await ExtractToDirectoryAsync(downloadFile, targetDirectory, cancellationToken);
-        await DeleteDownloadFileAsync(downloadFile, cancellationToken);
+        try
+        {
+            await ExtractToDirectoryAsync(downloadFile, targetDirectory, cancellationToken);
+        }
+        finally
+        {
+            await DeleteDownloadFileAsync(downloadFile, CancellationToken.None);
+        }
         SetFullControlPermissions(targetDirectory);
         _logger.LogInformation("Arquivos do deployment {Deployment} foram movidos para seu diretório {TargetDirectory}", deployment, targetDirectory);
     }
@@ -49,6 +55,7 @@ public class DeploymentManager : IDeploymentManager
         string tempFileName = Path.GetRandomFileName();
 
         using var downloadResponse = await http.GetAsync(downloadUrl, HttpCompletionOption.ResponseHeadersRead, cancellationToken);
+        downloadResponse.EnsureSuccessStatusCode();
         await using var downloadStream = await downloadResponse.Content.ReadAsStreamAsync(cancellationToken);
         await using var tempFileStream = File.Open(tempFileName, FileMode.Create);
 
