@@ -200,7 +200,7 @@ public abstract class BaseDatabaseProviderConnectionTester : IDatabaseProviderCo
 
         try
         {
-            IDbCommand command = GetAdminRolesCommand(conn, currentDatabase);
+            using IDbCommand command = GetAdminRolesCommand(conn, currentDatabase);
             // Any non-null report returned here, including a non-admin one built from roles, skips
             // ChangeDatabaseToInformedAndCheckRoles.
             return GetConnectionReportFromAdminRoles(command);
@@ -286,7 +286,7 @@ public abstract class BaseDatabaseProviderConnectionTester : IDatabaseProviderCo
     /// <returns>Um implementação de <see cref="ValueObjects.DatabaseProviderTestConnectionInfo"/></returns>
     protected virtual ValueObjects.DatabaseProviderTestConnectionInfo? GetConnectionReportIfOwner(IDbConnection conn)
     {
-        IDbCommand command = GetIsOwnerCommand(conn);
+        using IDbCommand command = GetIsOwnerCommand(conn);
         _logger.LogInformation("Executando a consulta: {Command}", [command.CommandText]);
         using IDataReader reader = command.ExecuteReader();
         // Read must come first; IsOwner reads columns of the current row.
@@ -313,7 +313,7 @@ public abstract class BaseDatabaseProviderConnectionTester : IDatabaseProviderCo
     /// <returns>Um implementação de <see cref="ValueObjects.DatabaseProviderTestConnectionInfo"/></returns>
     protected virtual ValueObjects.DatabaseProviderTestConnectionInfo GetConnectionReportFromRoles(IDbConnection conn)
     {
-        IDbCommand command = GetRolesCommand(conn);
+        using IDbCommand command = GetRolesCommand(conn);
         _logger.LogInformation("Executando a consulta: {Command}", [command.CommandText]);
         using IDataReader reader = command.ExecuteReader();
         if (reader.Read())

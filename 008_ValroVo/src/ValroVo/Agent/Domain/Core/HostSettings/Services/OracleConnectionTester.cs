@@ -88,7 +88,7 @@ public class OracleConnectionTester : IDatabaseProviderConnectionTester
     protected virtual ValueObjects.DatabaseProviderTestConnectionInfoStatus CanDo(IDbConnection conn, string sql)
     {
         _logger.LogDebug("Executando a consulta: {Sql}", [sql]);
-        IDbCommand checkGrantCommand = conn.CreateCommand();
+        using IDbCommand checkGrantCommand = conn.CreateCommand();
         checkGrantCommand.CommandText = sql;
         using IDataReader checkSystemPrivilegesReader = checkGrantCommand.ExecuteReader();
         // The first column must be an integer; any non-zero value means Success, and no row means
