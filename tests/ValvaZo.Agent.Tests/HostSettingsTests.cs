@@ -96,6 +96,17 @@ public class HostSettingsTests(AgentFactory agent) : IClassFixture<AgentFactory>
     }
 
     [Fact]
+    public async Task DiscoverableProviderWithAMissingCertificateKeepsTheHostPort()
+    {
+        var client = agent.CreateClient();
+        var port = await client.GetFromJsonAsync<int>($"{Settings}/app-port");
+        var put = await client.PutAsJsonAsync($"{Settings}/security-provider-discoverable",
+            Discoverable(port: port + 1, sslCertificate: new { path = "/nao/existe/cert.pem", keyPath = "/nao/existe/key.pem" }));
+        Assert.Equal(HttpStatusCode.BadRequest, put.StatusCode);
+        Assert.Equal(port, await client.GetFromJsonAsync<int>($"{Settings}/app-port"));
+    }
+
+    [Fact]
     public async Task LicenceServerCheckConnectsToTheGivenPort()
     {
         var client = agent.CreateClient();

@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Mvc.Filters;
+using Microsoft.AspNetCore.Mvc.Infrastructure;
 
 using ValroVo.Agent.Provider.EntityFramework;
 
@@ -8,8 +9,8 @@ public class UnitOfWorkAttribute : ActionFilterAttribute
 {
     public UnitOfWorkAttribute()
     {
-        // A low order runs this filter outside other action filters, so it sees the final status
-        // code after they have run.
+        // A low order runs this filter outside other action filters, so it sees the final result
+        // after they have run.
         Order = -100; // Maior prioridade de execução
     }
 
@@ -18,12 +19,13 @@ public class UnitOfWorkAttribute : ActionFilterAttribute
         var dbContext = context.HttpContext.RequestServices.GetRequiredService<AbstractDbContext>();
         var logger = context.HttpContext.RequestServices.GetRequiredService<ILogger<UnitOfWorkAttribute>>();
 
-        await next.Invoke();
+        var executedContext = await next.Invoke();
 
-        var statusCode = context.HttpContext.Response.StatusCode;
-        // Non-success responses skip saving, so tracked changes from a failed request are
-        // discarded with the scoped context.
-        if (statusCode is >= 200 and <= 299)
+        // The response status is still the default 200 here, so the status comes from the action's
+        // result. Non-success results and unhandled exceptions skip saving, so tracked changes from a
+        // failed request are discarded with the scoped context.
+        var statusCode = (executedContext.Result as IStatusCodeActionResult)?.StatusCode ?? context.HttpContext.Response.StatusCode;
+        if ((executedContext.Exception is null || executedContext.ExceptionHandled) && statusCode is >= 200 and <= 299)
         {
             logger.LogInformation("Persistindo alterações no banco de dados");
             await dbContext.SaveChangesAsync();

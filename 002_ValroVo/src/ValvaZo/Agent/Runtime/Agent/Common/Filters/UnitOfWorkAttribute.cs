@@ -1,4 +1,5 @@
 using Microsoft.AspNetCore.Mvc.Filters;
+using Microsoft.AspNetCore.Mvc.Infrastructure;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
@@ -19,12 +20,13 @@ public class UnitOfWorkAttribute : ActionFilterAttribute
         var dbContext = context.HttpContext.RequestServices.GetRequiredService<AbstractDbContext>();
         var logger = context.HttpContext.RequestServices.GetRequiredService<ILogger<UnitOfWorkAttribute>>();
 
-        await next();
+        var executedContext = await next();
 
-        var statusCode = context.HttpContext.Response.StatusCode;
-
-        // A non-2xx status leaves the tracked changes unsaved by this filter.
-        if (statusCode is >= 200 and <= 299)
+        // The response status is still the default 200 here, so the status comes from the action's
+        // result. A non-2xx result or an unhandled exception leaves the tracked changes unsaved by
+        // this filter.
+        var statusCode = (executedContext.Result as IStatusCodeActionResult)?.StatusCode ?? context.HttpContext.Response.StatusCode;
+        if ((executedContext.Exception is null || executedContext.ExceptionHandled) && statusCode is >= 200 and <= 299)
         {
             logger.LogInformation("Persistindo alterações no banco de dados");
             await dbContext.SaveChangesAsync();
