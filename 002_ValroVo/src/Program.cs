@@ -10,6 +10,7 @@ using System;
 using System.IO;
 using ValvaZo.Agent.Domain.Core;
 using ValvaZo.Agent.Runtime.Agent;
+using ValroVo.Agent.Runtime.Agent;
 using ValroVo.Agent.Runtime.Agent.Startup;
 
 static void UseLocalization(IApplicationBuilder app)
@@ -70,7 +71,7 @@ try
     builder.Host.UseWindowsService().UseSystemd().UseSerilog(ConfigureLogging);
 
     builder.Services.AddControllers();
-    builder.Services.AddRootModule<ValroVo.Agent.Runtime.Agent.AgentModule>(builder.Configuration);
+    builder.Services.AddAgentModule(builder.Configuration);
 
     builder.Services.AddSpaFallback();
 
@@ -78,7 +79,8 @@ try
     {
         builder.AllowAnyHeader();
         builder.AllowAnyMethod();
-        builder.AllowAnyOrigin();
+        // The front end is served by the agent itself, so no other origin is allowed.
+        builder.WithOrigins();
     }));
 
     var application = builder.Build();

@@ -26,4 +26,14 @@ public class InstanceTests(AgentFactory agent) : IClassFixture<AgentFactory>
         Assert.Equal((int)EAgentPlatform.Linux, await client.GetFromJsonAsync<int>("api/instance/platform"));
         Assert.Equal(all.GetProperty("version").GetString(), await client.GetStringAsync("api/instance/version"));
     }
+
+    [Fact]
+    public async Task AnotherSiteMayNotReadTheInstance()
+    {
+        using var request = new HttpRequestMessage(HttpMethod.Get, "api/instance");
+        request.Headers.Add("Origin", "https://example.com");
+        using var response = await agent.CreateClient().SendAsync(request);
+        Assert.True(response.IsSuccessStatusCode);
+        Assert.False(response.Headers.Contains("Access-Control-Allow-Origin"));
+    }
 }

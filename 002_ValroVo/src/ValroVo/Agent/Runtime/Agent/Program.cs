@@ -74,7 +74,8 @@ public static class Program
             {
                 policyBuilder.AllowAnyHeader();
                 policyBuilder.AllowAnyMethod();
-                policyBuilder.AllowAnyOrigin();
+                // The set-up front end is served by the agent itself, so no other origin is allowed.
+                policyBuilder.WithOrigins();
             });
         });
     }
