@@ -14,14 +14,16 @@ namespace ValvaZo.Agent.Runtime.Agent.Installer.Services
 
         public void Execute(string command)
         {
-            var setup = new Process();
+            using var setup = new Process();
 
             setup.StartInfo = new ProcessStartInfo
             {
                 WindowStyle = ProcessWindowStyle.Hidden,
                 FileName = "cmd.exe",
-                Arguments = $"/user:Administrator \"cmd /C {command}\"",
-                Verb = "runas"
+                Arguments = $"/C {command}",
+                Verb = "runas",
+                // The runas verb takes effect only through the shell.
+                UseShellExecute = true
             };
 
             setup.Start();

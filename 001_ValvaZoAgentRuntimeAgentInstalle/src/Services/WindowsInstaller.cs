@@ -38,16 +38,16 @@ namespace ValvaZo.Agent.Runtime.Agent.Installer.Services
 
         public string GetInstalledPath()
         {
-            var service = _serviceManager.Get();
+            using var service = _serviceManager.Get();
             if (service is null)
             {
                 return null;
             }
 
-            // The service's ImagePath value holds the executable path; its directory is the
-            // install folder.
-            var key = Registry.LocalMachine.OpenSubKey($"SYSTEM\\CurrentControlSet\\services\\{service.ServiceName}");
-            return Path.GetDirectoryName((string)key?.GetValue("ImagePath"));
+            // The service's ImagePath value holds the executable path, quoted or not; its directory
+            // is the install folder.
+            using var key = Registry.LocalMachine.OpenSubKey($"SYSTEM\\CurrentControlSet\\services\\{service.ServiceName}");
+            return Path.GetDirectoryName(((string)key?.GetValue("ImagePath"))?.Trim('"'));
         }
 
         public string GetInstalledVersion()
@@ -82,7 +82,7 @@ namespace ValvaZo.Agent.Runtime.Agent.Installer.Services
 
         private void EnsureServiceIsNotRunning()
         {
-            var service = _serviceManager.Get();
+            using var service = _serviceManager.Get();
 
             if (service is not null && service.Status != ServiceControllerStatus.Stopped)
             {
@@ -149,7 +149,7 @@ namespace ValvaZo.Agent.Runtime.Agent.Installer.Services
             _serviceManager.Delete();
 
             // The service points at the entrypoint of the newly deployed package.
-            var service = _serviceManager.GetOrCreate(deployment.GetEntrypointFullPath());
+            using var service = _serviceManager.GetOrCreate(deployment.GetEntrypointFullPath());
 
             service.Start();
             // Blocks with no timeout until the service reports Running.

@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.Linq;
 using System.ServiceProcess;
@@ -18,8 +19,15 @@ namespace ValvaZo.Agent.Runtime.Agent.Installer.Services
 
         public ServiceController Get()
         {
-            // The service is matched by its exact name; null if it is not registered.
-            return ServiceController.GetServices().FirstOrDefault(x => x.ServiceName == AgentService.Name);
+            // The service is matched by its exact name; null if it is not registered. The controllers
+            // of the other services are disposed.
+            var services = ServiceController.GetServices();
+            var service = services.FirstOrDefault(x => x.ServiceName == AgentService.Name);
+            foreach (var other in services.Where(x => x != service))
+            {
+                other.Dispose();
+            }
+            return service;
         }
 
         public ServiceController GetOrCreate(string binPath)
@@ -32,9 +40,9 @@ namespace ValvaZo.Agent.Runtime.Agent.Installer.Services
             };
             startInfo.ArgumentList.Add("create");
             startInfo.ArgumentList.Add(AgentService.Name);
-            // Each argument is quoted separately by ArgumentList, so a binPath with spaces stays
-            // one argument for sc.exe.
-            startInfo.ArgumentList.Add($"binpath={binPath}");
+            // The path is quoted inside the argument, so the stored image path stays one path when
+            // it has spaces.
+            startInfo.ArgumentList.Add($"binpath=\"{binPath}\"");
             startInfo.ArgumentList.Add("start=auto");
 
             using (var process = Process.Start(startInfo))
@@ -43,8 +51,8 @@ namespace ValvaZo.Agent.Runtime.Agent.Installer.Services
             }
 
             _logger.LogInformation("Linha de comando executada: {CmdLine}", $"sc.exe create {AgentService.Name} binpath=\"{binPath}\" start=auto");
-            // Returns the service as looked up after sc.exe exits; null if creation failed.
-            var installed = Get();
+            // Returns the service as looked up after sc.exe exits; throws if creation failed.
+            var installed = Get() ?? throw new InvalidOperationException($"O Serviço {AgentService.Name} não foi registrado pelo sc.exe");
             _logger.LogInformation("O Serviço do ValvaZo foi registado com sucesso");
             return installed;
         }

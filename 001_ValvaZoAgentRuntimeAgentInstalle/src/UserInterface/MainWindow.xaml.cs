@@ -105,11 +105,19 @@ namespace ValvaZo.Agent.Runtime.Agent.Installer.UserInterface
 
             UpdateViewToInstallationStep(InstallationStep.Installing);
             // Installation runs off the UI thread so the window stays responsive; the continuation
-            // updates the view, and marks completion even if the install threw.
-            Task.Factory.StartNew(InstallSync, TaskCreationOptions.AttachedToParent)
+            // updates the view, or shows the error and closes the window if the install threw.
+            var installation = Task.Factory.StartNew(InstallSync, TaskCreationOptions.AttachedToParent);
+            installation
                 .GetAwaiter()
                 .OnCompleted(() =>
                 {
+                    if (installation.IsFaulted)
+                    {
+                        MessageBox.Show(installation.Exception!.GetBaseException().Message, "Falha na instalação");
+                        Close();
+                        return;
+                    }
+
                     UpdateViewToInstallationStep(InstallationStep.Completed);
                 });
         }
