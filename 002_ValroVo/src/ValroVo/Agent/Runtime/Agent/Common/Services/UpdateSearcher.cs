@@ -22,7 +22,7 @@ public class UpdateSearcher : IHostedService
     {
         _services = services;
         _config = config;
-        var scope = services.CreateScope();
+        using var scope = services.CreateScope();
         _logger = scope.ServiceProvider.GetRequiredService<ILogger<UpdateSearcher>>();
     }
 

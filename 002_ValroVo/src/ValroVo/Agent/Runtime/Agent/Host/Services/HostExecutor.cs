@@ -109,6 +109,7 @@ public class HostExecutor : IHostedService, IHostManager
         // Limpa as variáveis de controle
         CurrentDeploy = null;
         ListeningPort = null;
+        Process!.Dispose();
         Process = null;
 
         _logger.LogInformation("Host foi parado com sucesso");
