@@ -97,12 +97,15 @@ public class HostSettingsTests(AgentFactory agent) : IClassFixture<AgentFactory>
     }
 
     [Fact]
-    public async Task CertificatePasswordIsKeptOutOfTheLog()
+    public async Task DiscoverableProviderWithAMissingCertificateKeepsTheHostPortAndThePasswordOutOfTheLog()
     {
+        var client = agent.CreateClient();
+        var port = await client.GetFromJsonAsync<int>($"{Settings}/app-port");
         var marker = Guid.NewGuid().ToString();
-        var put = await agent.CreateClient().PutAsJsonAsync($"{Settings}/security-provider-discoverable",
-            Discoverable(port: 8123, sslCertificate: new { path = $"/{marker}/cert.pfx", password = $"senha-{marker}" }));
+        var put = await client.PutAsJsonAsync($"{Settings}/security-provider-discoverable",
+            Discoverable(port: port + 1, sslCertificate: new { path = $"/{marker}/cert.pfx", password = $"senha-{marker}" }));
         Assert.Equal(HttpStatusCode.BadRequest, put.StatusCode);
+        Assert.Equal(port, await client.GetFromJsonAsync<int>($"{Settings}/app-port"));
 
         var log = "";
         for (var attempt = 0; attempt < 20 && !log.Contains($"/{marker}/cert.pfx"); attempt++)

@@ -124,7 +124,7 @@ public class SqlServerConnectionTester : BaseDatabaseProviderConnectionTester, I
                     (CASE WHEN DB_ID() IS NOT NULL THEN 1 ELSE 0 END) as [CURRENT_DATABASE_EXISTS], 
 	                HAS_PERMS_BY_NAME('master', 'DATABASE', 'CREATE DATABASE') as [CAN_CREATE_DATABASES],
 	                HAS_PERMS_BY_NAME(DB_NAME(), 'DATABASE', 'CREATE TABLE') & HAS_PERMS_BY_NAME(SCHEMA_NAME(), 'SCHEMA', 'ALTER') as [CAN_CREATE_TABLES],
-                    ((HAS_PERMS_BY_NAME(SCHEMA_NAME() + '.__EFMigrationsHistory' ,'OBJECT', 'control') & HAS_PERMS_BY_NAME(SCHEMA_NAME(), 'SCHEMA', 'ALTER')) | IS_MEMBER('db_ddladmin')) as [CAN_DROP_TABLES],
+                    ((ISNULL(HAS_PERMS_BY_NAME(SCHEMA_NAME() + '.__EFMigrationsHistory' ,'OBJECT', 'control'), 0) & HAS_PERMS_BY_NAME(SCHEMA_NAME(), 'SCHEMA', 'ALTER')) | IS_MEMBER('db_ddladmin')) as [CAN_DROP_TABLES],
 	                HAS_PERMS_BY_NAME(SCHEMA_NAME(), 'SCHEMA', 'ALTER') as [CAN_ALTER_TABLES],
                     IS_MEMBER('db_datareader') as [IS_DB_DATAREADER],
                     IS_MEMBER('db_datawriter') as [IS_DB_DATAWRITER],
