@@ -70,6 +70,7 @@ public class DatabaseProviderTests(AgentFactory agent) : IClassFixture<AgentFact
 
     [Theory]
     [InlineData("PostgreSQL", "{postgres};Password=wrong")]
+    [InlineData("PostgreSQL", "Host=127.0.0.1;Databse=agent")]
     [InlineData("SqlServer", "Server=127.0.0.1,9;Database=agent;User Id=agent;Password=agent;Connect Timeout=3")]
     [InlineData("Oracle", "Data Source=127.0.0.1:9/agent;User Id=agent;Password=agent;Connection Timeout=3")]
     [InlineData("Sqlite", "Data Source=/missing-folder/agent.sqlite")]

@@ -77,6 +77,11 @@ public class HostSettingsTests(AgentFactory agent) : IClassFixture<AgentFactory>
         Assert.Equal("https://*:8123", host["URLS"]);
         Assert.Equal(certificate, host["Kestrel__Certificates__Default__Path"]);
         Assert.Equal(key, host["Kestrel__Certificates__Default__KeyPath"]);
+
+        var refused = await client.PutAsJsonAsync($"{Settings}/security-provider-discoverable", Discoverable(port: 8124,
+            sslCertificate: new { path = certificate, keyPath = key }, licenseServer: new { serverIp = "127.0.0.1", serverPort = AgentFactory.FreePort() }));
+        Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
+        Assert.Equal(host, await client.GetFromJsonAsync<Dictionary<string, string>>(HostSettings));
     }
 
     [Fact]

@@ -39,6 +39,7 @@ public class HostTests(UpdatedHostFixture host) : IClassFixture<UpdatedHostFixtu
 
         await client.PostAsync($"{Manager}/start?deploymentId={newest.Id}", null);
         await host.HealthAsync("1.1.0");
+        Assert.Equal("start-host", await AgentFactory.ErrorCodeAsync(await client.PostAsync($"{Manager}/start?deploymentId={Guid.NewGuid()}", null)));
     }
 
     [Fact]

@@ -8,6 +8,7 @@ public class AppDeploymentShouldBeHostApplicationSpec : ISpecification<AppDeploy
 {
     public bool IsSatisfiedBy(AppDeployment instance)
     {
-        return instance.Application == ApplicationName.ValroVo;
+        // A missing deployment (unknown id, none deployed yet) is not a Host deployment either.
+        return instance?.Application == ApplicationName.ValroVo;
     }
 }

@@ -25,10 +25,19 @@ public abstract class BaseDatabaseProviderConnectionTester : IDatabaseProviderCo
     /// <inheritdoc />
     public ValueObjects.DatabaseProviderTestConnectionInfo TestConnection(string connectionString)
     {
-        using IDbConnection conn = GetDbConnection(connectionString);
-        // The connection string is read back from the connection rather than taken from the
-        // argument, so the report works with whatever form the provider stored.
-        return GetConnectionReport(conn, conn.ConnectionString);
+        try
+        {
+            using IDbConnection conn = GetDbConnection(connectionString);
+            // The connection string is read back from the connection rather than taken from the
+            // argument, so the report works with whatever form the provider stored.
+            return GetConnectionReport(conn, conn.ConnectionString);
+        }
+        catch (ArgumentException ex)
+        {
+            // A string the provider cannot parse opens no connection: every check stays at Fail.
+            _logger.LogWarning(ex, "A cadeia de conexão informada é inválida");
+            return new ValueObjects.DatabaseProviderTestConnectionInfo();
+        }
     }
 
     /// <summary>

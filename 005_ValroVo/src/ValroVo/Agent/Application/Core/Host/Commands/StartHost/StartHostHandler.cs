@@ -58,10 +58,10 @@ public class StartHostHandler : IRequestHandler<StartHostCommand, OneOf<bool, Er
         }
 
         // Check if we should start host
-        if (ShouldStartWithNewDeployment(toStart!, _host.CurrentDeploy))
+        if (!_host.IsOnline || ShouldStartWithNewDeployment(toStart!, _host.CurrentDeploy))
         {
-            // Starting only when the deployment differs keeps a repeated command for the running
-            // deployment from restarting the host.
+            // Starting only when the host is offline or the deployment differs keeps a repeated
+            // command for the running deployment from restarting the host.
             await _host.StartAsync(toStart!, cancellationToken);
         }
 
