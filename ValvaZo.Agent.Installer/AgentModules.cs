@@ -1,5 +1,5 @@
-// The agent's own registrations (007's static modules) as modules of the installer's graph: the
-// DomainModule that 010's ApplicationModule depends on and the HttpServicesModule InstallerModule
+// The agent's own registrations (the static modules of ValroVo.Agent.CrossCutting.DependencyInjection) as modules of the installer's graph: the
+// DomainModule that the Nandel ApplicationModule depends on and the HttpServicesModule InstallerModule
 // depends on, named where those callers look for them.
 using System;
 using System.Threading;
