@@ -106,9 +106,9 @@ namespace ValvaZo.Agent.Runtime.Agent.Installer.Services
             var currentDirectories = Directory.GetDirectories(targetDirectory, "*");
             // db, logs and deployments are kept along with all their contents; every other
             // top-level directory is deleted.
-            var cleanableDirectories = new[] { "db", "logs", "deployments" }.Select(x => Path.Combine(targetDirectory, x))
+            var protectedDirectories = new[] { "db", "logs", "deployments" }.Select(x => Path.Combine(targetDirectory, x))
                 .ToList();
-            var protectedFiles = cleanableDirectories.Where(Directory.Exists)
+            var protectedFiles = protectedDirectories.Where(Directory.Exists)
                 .SelectMany(x => Directory.GetFiles(x, "*", SearchOption.AllDirectories)).ToList();
 
             // The production settings file is kept across installs.
@@ -126,7 +126,7 @@ namespace ValvaZo.Agent.Runtime.Agent.Installer.Services
 
             foreach (var directory in currentDirectories)
             {
-                if (!cleanableDirectories.Contains(directory))
+                if (!protectedDirectories.Contains(directory))
                 {
                     Directory.Delete(directory, true);
                 }
