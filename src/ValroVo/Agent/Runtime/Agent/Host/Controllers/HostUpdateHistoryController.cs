@@ -26,7 +26,7 @@ public class HostUpdateHistoryController : AbstractController
     }
 
     [HttpGet("latest")]
-    public async Task<IActionResult> GetLastestUpdateSearch(CancellationToken cancellationToken)
+    public async Task<IActionResult> GetLatestUpdateSearch(CancellationToken cancellationToken)
     {
         // Despite sharing the list query's class name, this type comes from the latest-history
         // namespace and yields a single entry.
