@@ -172,7 +172,7 @@ public class HostExecutor : IHostedService, IHostManager
     {
         try
         {
-            _logger.LogInformation($"Inicializando o Host utilizando o deploy: {{Deployment}}", deployment);
+            _logger.LogInformation("Inicializando o Host utilizando o deploy: {Deployment}", deployment);
             _logger.LogInformation("Configurações sendo aplicadas: {NewLine}{AppSettings}",
                 Environment.NewLine, string.Join(Environment.NewLine, _appSettingsAnonymizer.Anonymize(settings)));
 
@@ -188,7 +188,7 @@ public class HostExecutor : IHostedService, IHostManager
         }
         catch (Exception e)
         {
-            _logger.LogError(e, $"Erro ao inicializar o Host utilizando o deploy: {{Deployment}} ", deployment);
+            _logger.LogError(e, "Erro ao inicializar o Host utilizando o deploy: {Deployment} ", deployment);
             process = null;
 
             return false;
