@@ -27,12 +27,12 @@ public class AppUpdateHistoryRepository(AbstractDbContext dbContext) : IAppUpdat
             .FirstOrDefaultAsync(cancellationToken);
     }
 
-    public async Task<IEnumerable<AppUpdateHistory>> GetTopByApplicationAsync(int ammount, ApplicationName applicationName, CancellationToken cancellationToken)
+    public async Task<IEnumerable<AppUpdateHistory>> GetTopByApplicationAsync(int limit, ApplicationName applicationName, CancellationToken cancellationToken)
     {
         return await _dbContext.Set<AppUpdateHistory>()
             .Where(x => x.Application == applicationName)
             .OrderByDescending(x => x.CreatedAt)
-            .Take(ammount)
+            .Take(limit)
             .ToListAsync(cancellationToken);
     }
 }

@@ -30,12 +30,12 @@ namespace ValvaZo.Agent.Provider.EntityFramework.Repositories
                 .FirstOrDefaultAsync(cancellationToken);
         }
 
-        public async Task<IEnumerable<AppUpdateHistory>> GetTopByApplicationAsync(int ammount, ApplicationName applicationName, CancellationToken cancellationToken)
+        public async Task<IEnumerable<AppUpdateHistory>> GetTopByApplicationAsync(int limit, ApplicationName applicationName, CancellationToken cancellationToken)
         {
             return await _dbContext.Set<AppUpdateHistory>()
                 .Where(x => x.Application == applicationName)
                 .OrderByDescending(x => x.CreatedAt)
-                .Take(ammount)
+                .Take(limit)
                 .ToListAsync(cancellationToken);
         }
     }

@@ -40,12 +40,12 @@ namespace ValroVo.Agent.Provider.EntityFramework.Repositories
         /// <summary>
         /// Newest first, at most the given count of entries.
         /// </summary>
-        public async Task<IEnumerable<AppUpdateHistory>> GetTopByApplicationAsync(int ammount, ApplicationName applicationName, CancellationToken cancellationToken)
+        public async Task<IEnumerable<AppUpdateHistory>> GetTopByApplicationAsync(int limit, ApplicationName applicationName, CancellationToken cancellationToken)
         {
             return await _dbContext.Set<AppUpdateHistory>()
                 .Where(x => x.Application == applicationName)
                 .OrderByDescending(x => x.CreatedAt)
-                .Take(ammount)
+                .Take(limit)
                 .ToListAsync(cancellationToken);
         }
     }
