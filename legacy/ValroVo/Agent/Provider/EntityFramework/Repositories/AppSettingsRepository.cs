@@ -69,12 +69,12 @@ public class AppSettingsRepository(AbstractDbContext dbContext) : IAppSettingsRe
     public async Task RemoveAsync(string[] names, ApplicationName applicationName, CancellationToken cancellationToken)
     {
         names ??= Array.Empty<string>();
-        var by = await DbSet
+        var toRemove = await DbSet
             .Where(x => x.Application == applicationName)
             .Where(x => names.Contains(x.Name))
             .ToListAsync(cancellationToken);
         
-        DbContext.RemoveRange(by);
+        DbContext.RemoveRange(toRemove);
         await DbContext.SaveChangesAsync(cancellationToken);
     }
 }

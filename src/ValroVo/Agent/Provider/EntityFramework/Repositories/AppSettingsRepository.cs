@@ -107,11 +107,11 @@ namespace ValroVo.Agent.Provider.EntityFramework.Repositories
         {
             names = names ?? Array.Empty<string>();
 
-            var by = await DbSet.Where(x => x.Application == applicationName)
+            var toRemove = await DbSet.Where(x => x.Application == applicationName)
                 .Where(x => names.Contains(x.Name))
                 .ToListAsync(cancellationToken);
 
-            DbContext.RemoveRange(by);
+            DbContext.RemoveRange(toRemove);
             await DbContext.SaveChangesAsync(cancellationToken);
         }
 
