@@ -48,7 +48,7 @@ public static partial class AgentModule
     {
         var logger = services.GetRequiredService<ILogger<IAgentModule>>();
         var cfg = services.GetRequiredService<IConfiguration>();
-        logger.LogInformation("Id instalação: {InstalationId}", AgentInstance.InstalationId);
+        logger.LogInformation("Id instalação: {InstalationId}", AgentInstance.InstallationId);
         logger.LogInformation("Plataforma: {Platform}", AgentInstance.Platform);
         logger.LogInformation("Versão: {AgentVersion}", AgentInstance.Version);
         logger.LogInformation("Diretório de trabalho: {WorkDirectory}", AgentInstance.WorkDirectory);

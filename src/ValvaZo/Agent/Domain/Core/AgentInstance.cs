@@ -13,7 +13,7 @@ public static class AgentInstance
 
     public static string WorkDirectory { get; }
 
-    public static Guid InstalationId { get; }
+    public static Guid InstallationId { get; }
 
     public static int Platform { get; }
 
@@ -40,7 +40,7 @@ public static class AgentInstance
     static AgentInstance()
     {
         WorkDirectory = ResolveWorkDirectory();
-        InstalationId = ResolveInstallationId();
+        InstallationId = ResolveInstallationId();
         Platform = ResolvePlatform();
         Version = ResolveVersion();
     }

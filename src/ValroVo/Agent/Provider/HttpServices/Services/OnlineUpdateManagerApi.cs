@@ -22,7 +22,7 @@ public class OnlineUpdateManagerApi : IUpdateManagerApi
         // A null version is sent as "0.0.0+0", so the service treats the agent as having no prior
         // release.
         var result = await _api.GetLatestReleaseAsync(
-            AgentInstance.InstalationId,
+            AgentInstance.InstallationId,
             currentVersion ?? "0.0.0+0",
             AgentInstance.Platform,
             (int)applicationName

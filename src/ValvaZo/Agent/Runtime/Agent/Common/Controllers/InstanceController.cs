@@ -41,7 +41,7 @@ namespace ValvaZo.Agent.Runtime.Agent.Common.Controllers
         [HttpGet("installation-id")]
         public Guid InstallationId()
         {
-            return AgentInstance.InstalationId;
+            return AgentInstance.InstallationId;
         }
 
         [HttpGet("platform")]
