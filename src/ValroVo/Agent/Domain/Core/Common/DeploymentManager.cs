@@ -17,10 +17,10 @@ public class DeploymentManager : IDeploymentManager
         _logger = logger;
     }
 
-    public async Task DeployAsync(AppDeployment deployment, Uri downloadurl, CancellationToken cancellationToken)
+    public async Task DeployAsync(AppDeployment deployment, Uri downloadUrl, CancellationToken cancellationToken)
     {
-        _logger.LogInformation("Inicando deploy {Deployment} fazendo o download do arquivo {DownloadUrl}", deployment, downloadurl);
-        var downloadFile = await DownloadFileAsync(downloadurl, cancellationToken);
+        _logger.LogInformation("Inicando deploy {Deployment} fazendo o download do arquivo {DownloadUrl}", deployment, downloadUrl);
+        var downloadFile = await DownloadFileAsync(downloadUrl, cancellationToken);
         _logger.LogInformation("Download do deployment {Deployment} concluído e salvo em {DownloadFile}", deployment, downloadFile);
 
         _logger.LogInformation("Iniciando extração de arquivos para o deploy {Deployment}", deployment);

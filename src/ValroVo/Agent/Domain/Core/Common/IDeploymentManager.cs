@@ -5,7 +5,7 @@ public interface IDeploymentManager
 	/// <summary>
 	/// The download address comes from the patch, not from the deployment.
 	/// </summary>
-	Task DeployAsync(AppDeployment deployment, Uri downloadurl, CancellationToken cancellationToken);
+	Task DeployAsync(AppDeployment deployment, Uri downloadUrl, CancellationToken cancellationToken);
 
 	Task UndeployAsync(AppDeployment deployment, CancellationToken cancellationToken);
 }
