@@ -73,11 +73,11 @@ public class PostgreSqlConnectionTester : BaseDatabaseProviderConnectionTester, 
 
     protected override DatabaseProviderTestConnectionInfo? GetConnectionReportFromDatabaseRoles(IDataReader reader)
     {
-        var canCreateDatabase = reader.GetBoolean(1);
+        var hasDatabaseAccess = reader.GetBoolean(1);
         var databaseExists = reader.GetBoolean(2);
-        var canCreateSchema = reader.GetBoolean(3);
+        var canCreateDatabase = reader.GetBoolean(3);
 
-        if (databaseExists && !canCreateDatabase)
+        if (databaseExists && !hasDatabaseAccess)
         {
             return new()
             {
@@ -85,7 +85,7 @@ public class PostgreSqlConnectionTester : BaseDatabaseProviderConnectionTester, 
                 DatabaseExists = DatabaseProviderTestConnectionInfoStatus.Success,
             };
         }
-        if (databaseExists || !canCreateSchema)
+        if (databaseExists || !canCreateDatabase)
         {
             return null;
         }
@@ -102,7 +102,7 @@ public class PostgreSqlConnectionTester : BaseDatabaseProviderConnectionTester, 
     protected override DatabaseProviderTestConnectionInfo? GetTestConnectionInfo(IDataReader reader)
     {
         var databaseExists = reader.GetBoolean(0);
-        var hasSchemaCreatePermission = reader.GetBoolean(1);
+        var canCreateDatabase = reader.GetBoolean(1);
         var canCreateTables =  reader.GetBoolean(3);
         var canDropTables =  reader.GetBoolean(4);
         var canAlterTables =  reader.GetBoolean(2);
@@ -113,7 +113,7 @@ public class PostgreSqlConnectionTester : BaseDatabaseProviderConnectionTester, 
             CanCreateTables = GetCanCreatePostgresTablesStatus(canCreateTables),
             CanDropTables = GetCanDropTableStatus(canDropTables),
             CanOpenConnection = DatabaseProviderTestConnectionInfoStatus.Success,
-            DatabaseExists = GetDatabaseExistenceStatus(databaseExists, hasSchemaCreatePermission)
+            DatabaseExists = GetDatabaseExistenceStatus(databaseExists, canCreateDatabase)
         };
     }
 

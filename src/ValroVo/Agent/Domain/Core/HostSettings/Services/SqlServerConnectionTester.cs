@@ -16,11 +16,11 @@ public class SqlServerConnectionTester : BaseDatabaseProviderConnectionTester, I
 
     protected override IDbConnection GetDbConnection(string connectionString)
     {
-        var stringBuilder = new SqlConnectionStringBuilder(connectionString)
+        var optionalEncryptConnectionString = new SqlConnectionStringBuilder(connectionString)
         {
             Encrypt = SqlConnectionEncryptOption.Optional
         }.ConnectionString;
-        return new SqlConnection(stringBuilder);
+        return new SqlConnection(optionalEncryptConnectionString);
     }
 
     protected override string GetDatabaseName(string connectionString) => new SqlConnectionStringBuilder(connectionString).InitialCatalog;
@@ -67,11 +67,11 @@ public class SqlServerConnectionTester : BaseDatabaseProviderConnectionTester, I
 
     protected override DatabaseProviderTestConnectionInfo? GetConnectionReportFromDatabaseRoles(IDataReader reader)
     {
-        var canCreateDatabase = Convert.ToBoolean(reader.GetInt32(1));
+        var hasDatabaseAccess = Convert.ToBoolean(reader.GetInt32(1));
         var databaseExists = Convert.ToBoolean(reader.GetInt32(2));
-        var canCreateSchema = Convert.ToBoolean(reader.GetInt32(3));
+        var canCreateDatabase = Convert.ToBoolean(reader.GetInt32(3));
 
-        if (databaseExists && !canCreateDatabase)
+        if (databaseExists && !hasDatabaseAccess)
         {
             return new()
             {
@@ -79,7 +79,7 @@ public class SqlServerConnectionTester : BaseDatabaseProviderConnectionTester, I
                 DatabaseExists = DatabaseProviderTestConnectionInfoStatus.Success,
             };
         }
-        if (databaseExists || !canCreateSchema)
+        if (databaseExists || !canCreateDatabase)
         {
             return null;
         }
