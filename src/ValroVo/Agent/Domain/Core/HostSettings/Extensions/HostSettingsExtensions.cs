@@ -16,10 +16,10 @@ public static class HostSettingsExtensions
         }
 
         var regex = new Regex(@"http+s?://[^/]+:(?<port>\d+)", RegexOptions.None, TimeSpan.FromMilliseconds(150));
-        var match = regex.Matches(urlConfig!);
+        var matches = regex.Matches(urlConfig!);
 
         var list = new List<int?>();
-        foreach (Match m in match.Cast<Match>())
+        foreach (Match m in matches)
         {
             var port = m.Result("${port}");
             list.Add(int.Parse(port));
