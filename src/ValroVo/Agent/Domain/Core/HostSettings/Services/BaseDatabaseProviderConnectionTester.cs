@@ -226,7 +226,7 @@ public abstract class BaseDatabaseProviderConnectionTester : IDatabaseProviderCo
     /// <summary>
     /// Recupera o relatório de conexão com a base de dados default e verifica se o usuário é administrador
     /// </summary>
-    /// /// <param name="command">Comando a ser executado</param>
+    /// <param name="command">Comando a ser executado</param>
     /// <returns>Um implementação de <see cref="ValueObjects.DatabaseProviderTestConnectionInfo"/></returns>
     protected virtual ValueObjects.DatabaseProviderTestConnectionInfo GetConnectionReportFromAdminRoles(IDbCommand command)
     {
