@@ -56,7 +56,7 @@ namespace ValvaZo.Agent.Application.Core.Host.Commands.StartHost
             {
                 // Validation failures are turned into a single ErrorMessage through a conversion
                 // operator on the errors.
-                return (ErrorMessage)validResult.Errors;
+                return validResult.Errors;
             }
             
             // Starting the deployment that is already current is skipped, yet the command still
