@@ -34,9 +34,7 @@ namespace ValvaZo.Agent.Application.Core.Common.SecurityProvider
             var handler = new JwtSecurityTokenHandler();
             // Parses without checking signature, issuer or lifetime. It throws if the string is
             // not a well-formed JWT.
-            var token = handler.ReadJwtToken(AccessToken);
-
-            return token;
+            return handler.ReadJwtToken(AccessToken);
         }
     }
 }

@@ -112,8 +112,7 @@ public class GetSecurityProviderDiscoverableTokenInfoHandler : IRequestHandler<G
             // Disposing the client here is fine because the factory owns the pooled handler, not
             // the client.
             using var client = _httpClientFactory.CreateClient(nameof(GetSecurityProviderDiscoverableTokenInfoHandler));
-            var responseMessage = await client.GetAsync(discoveryDocumentUri);
-            return responseMessage;
+            return await client.GetAsync(discoveryDocumentUri);
         }
 
         private async Task<OneOf<SecurityProviderDiscoveryDocument, ErrorMessage>> HandleDiscoveryResponseAsync(
@@ -140,11 +139,8 @@ public class GetSecurityProviderDiscoverableTokenInfoHandler : IRequestHandler<G
 
             // Deserialized without checks; a 200 with an empty body gives a null document, which
             // then fails when the token request is built and lands in the outer catch.
-            var discoveryDocument =
-                JsonConvert.DeserializeObject<SecurityProviderDiscoveryDocument>(
+            return JsonConvert.DeserializeObject<SecurityProviderDiscoveryDocument>(
                     await response.Content.ReadAsStringAsync());
-
-            return discoveryDocument;
         }
 
         protected virtual async Task<HttpResponseMessage> ExecuteTokenRequest(
@@ -152,8 +148,7 @@ public class GetSecurityProviderDiscoverableTokenInfoHandler : IRequestHandler<G
         )
         {
             using var client = _httpClientFactory.CreateClient(nameof(GetSecurityProviderDiscoverableTokenInfoHandler));
-            var responseMessage = await client.SendAsync(tokenRequest);
-            return responseMessage;
+            return await client.SendAsync(tokenRequest);
         }
 
         private async Task<OneOf<SecurityProviderTokenInfoResource, ErrorMessage>> HandleTokenResponseAsync(
@@ -183,13 +178,11 @@ public class GetSecurityProviderDiscoverableTokenInfoHandler : IRequestHandler<G
             var securityToken = createTokenResponse.GetSecurityToken();
 
             // The user name reported is the token's subject claim, not the username that was sent.
-            var infoResource = new SecurityProviderTokenInfoResource
+            return new SecurityProviderTokenInfoResource
             {
                 Issuer = securityToken.Issuer,
                 Username = securityToken.Subject
             };
-
-            return infoResource;
         }
     }
 }

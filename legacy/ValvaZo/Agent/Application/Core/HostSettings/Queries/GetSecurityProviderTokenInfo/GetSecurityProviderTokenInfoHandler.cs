@@ -90,13 +90,11 @@ public class GetSecurityProviderTokenInfoHandler : IRequestHandler<GetSecurityPr
                 // response.
                 JwtSecurityToken securityToken = createTokenResponse.Content.GetSecurityToken();
 
-                var infoResource = new SecurityProviderTokenInfoResource
+                return new SecurityProviderTokenInfoResource
                 {
                     Issuer = securityToken.Issuer,
                     Username = securityToken.Subject
                 };
-
-                return infoResource;
             }
             catch (Exception ex)
             {
