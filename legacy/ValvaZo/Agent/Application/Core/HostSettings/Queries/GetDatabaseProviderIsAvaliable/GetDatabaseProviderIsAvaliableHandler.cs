@@ -116,11 +116,11 @@ namespace ValvaZo.Agent.Application.Core.HostSettings.Queries.GetDatabaseProvide
             // A non-null result from the server-level check is final. Null means the account is
             // not a superuser and the database either exists or cannot be created by it, so the
             // per-database check decides instead.
-            DatabaseProviderTestConnectionInfo? nullableHasConnectionProblems =
+            DatabaseProviderTestConnectionInfo? adminRolesReport =
                 ConnectToDefaultDbAndCheckSqlServerAdminRoles(conn, connectionString);
             
-            if (nullableHasConnectionProblems != null)
-                return nullableHasConnectionProblems;
+            if (adminRolesReport != null)
+                return adminRolesReport;
 
             // The server-level check ends with null only after a successful open, so this second
             // step always runs on an open connection.
@@ -347,11 +347,11 @@ namespace ValvaZo.Agent.Application.Core.HostSettings.Queries.GetDatabaseProvide
             IDbConnection conn,
             string connectionString)
         {
-            DatabaseProviderTestConnectionInfo? nullableHasConnectionProblems =
+            DatabaseProviderTestConnectionInfo? adminRolesReport =
                 ConnectToDefaultDbAndCheckPostgreSqlAdminRoles(conn, connectionString);
             
-            if (nullableHasConnectionProblems != null)
-                return nullableHasConnectionProblems;
+            if (adminRolesReport != null)
+                return adminRolesReport;
 
             return ChangeDatabaseToInformedAndCheckPostgreSqlRoles(conn, connectionString)!;
         }
