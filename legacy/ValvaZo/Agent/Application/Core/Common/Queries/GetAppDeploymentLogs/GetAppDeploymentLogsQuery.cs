@@ -45,9 +45,9 @@ public class GetAppDeploymentLogsHandler : IRequestHandler<GetAppDeploymentLogsQ
 
         // Logs are expected in a "logs" folder under the deployment's work directory; a forward
         // slash is used as the separator.
-        string workDir = $"{deployment.WorkDirectory}/logs";
+        string logsDirectory = $"{deployment.WorkDirectory}/logs";
 
-        return await GetLastFileLogAsync(workDir, cancellationToken);
+        return await GetLastFileLogAsync(logsDirectory, cancellationToken);
     }
 
     private async Task<OneOf<string, ErrorMessage>> GetLastFileLogAsync(string directory, CancellationToken cancellationToken)
