@@ -47,8 +47,7 @@ namespace ValvaZo.Agent.Runtime.Agent.Common.Controllers
         [HttpGet("platform")]
         public int Platform()
         {
-            // The cast makes the response carry the numeric value instead of a name.
-            return (int) AgentInstance.Platform;
+            return AgentInstance.Platform;
         }
 
         [HttpGet("version")]
