@@ -53,7 +53,7 @@ public class HostDeploymentsController : AbstractController
     {
         // Same handling as the logs endpoint: the first result case gives 200, the second gives
         // 400.
-        var query = new GetAppAppDeploymnetLogsPathQuery(id);
+        var query = new GetAppDeploymentLogsPathQuery(id);
         var response = await HandleAsync(query, cancellationToken);
 
         return response.Match<IActionResult>(Ok, BadRequest);

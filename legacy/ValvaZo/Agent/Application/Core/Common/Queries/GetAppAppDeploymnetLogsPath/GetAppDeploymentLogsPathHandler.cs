@@ -13,22 +13,22 @@ namespace ValvaZo.Agent.Application.Core.Common.Queries.GetAppAppDeploymnetLogsP
     /// Answers a deployment id with its logs folder, or an ErrorMessage when the repository has no
     /// deployment under that id.
     /// </summary>
-    public class GetAppAppDeploymnetLogsPathHandler : IRequestHandler<GetAppAppDeploymnetLogsPathQuery, OneOf<string, ErrorMessage>>
+    public class GetAppDeploymentLogsPathHandler : IRequestHandler<GetAppDeploymentLogsPathQuery, OneOf<string, ErrorMessage>>
     {
         #region [ Fields ]
         private readonly IDeploymentRepository _deployments;
-        private readonly ILogger<GetAppAppDeploymnetLogsPathHandler> _logger;
+        private readonly ILogger<GetAppDeploymentLogsPathHandler> _logger;
         #endregion
 
-        public GetAppAppDeploymnetLogsPathHandler(
+        public GetAppDeploymentLogsPathHandler(
             IDeploymentRepository deployments,
-            ILogger<GetAppAppDeploymnetLogsPathHandler> logger)
+            ILogger<GetAppDeploymentLogsPathHandler> logger)
         {
             _deployments = deployments;
             _logger = logger;
         }
 
-        public async Task<OneOf<string, ErrorMessage>> Handle(GetAppAppDeploymnetLogsPathQuery request, CancellationToken cancellationToken)
+        public async Task<OneOf<string, ErrorMessage>> Handle(GetAppDeploymentLogsPathQuery request, CancellationToken cancellationToken)
         {
             _logger.LogInformation("Query de busca de logs-path por deployment recebida: {0}{1}",
                 System.Environment.NewLine, JsonConvert.SerializeObject(request, Formatting.Indented));

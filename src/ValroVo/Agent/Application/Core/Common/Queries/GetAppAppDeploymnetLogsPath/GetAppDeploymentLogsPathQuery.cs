@@ -8,4 +8,4 @@ namespace ValroVo.Agent.Application.Core.Common.Queries.GetAppAppDeploymnetLogsP
 /// Uma implementação concreta da classe <see cref="IRequest{TResponse}"/> que representa uma busca do
 /// caminho dos logs a partir do id de um deployment
 /// </summary>
-public record GetAppAppDeploymnetLogsPathQuery(Guid DeploymentId) : IRequest<OneOf<string, ErrorMessage>>;
+public record GetAppDeploymentLogsPathQuery(Guid DeploymentId) : IRequest<OneOf<string, ErrorMessage>>;

@@ -8,5 +8,5 @@ namespace ValvaZo.Agent.Application.Core.Common.Queries.GetAppAppDeploymnetLogsP
     /// <summary>
     /// The id is the only input; it is passed unchanged to the repository lookup.
     /// </summary>
-    public record GetAppAppDeploymnetLogsPathQuery(Guid DeploymentId) : IRequest<OneOf<string, ErrorMessage>>;
+    public record GetAppDeploymentLogsPathQuery(Guid DeploymentId) : IRequest<OneOf<string, ErrorMessage>>;
 }

@@ -10,22 +10,22 @@ namespace ValroVo.Agent.Application.Core.Common.Queries.GetAppAppDeploymnetLogsP
 /// Implementação concreta de <see cref="IRequestHandler{TRequest,TResponse}"/> que reprenta um manipulador de
 /// query que obtém o caminho dos logs de um determinado deployment
 /// </summary>
-public class GetAppAppDeploymnetLogsPathHandler : IRequestHandler<GetAppAppDeploymnetLogsPathQuery, OneOf<string, ErrorMessage>>
+public class GetAppDeploymentLogsPathHandler : IRequestHandler<GetAppDeploymentLogsPathQuery, OneOf<string, ErrorMessage>>
 {
     private readonly IDeploymentRepository _deployments;
-    private readonly ILogger<GetAppAppDeploymnetLogsPathHandler> _logger;
+    private readonly ILogger<GetAppDeploymentLogsPathHandler> _logger;
 
     /// <summary>
     /// Cria uma instancia da classe
     /// </summary>
-    public GetAppAppDeploymnetLogsPathHandler(IDeploymentRepository deployments, ILogger<GetAppAppDeploymnetLogsPathHandler> logger)
+    public GetAppDeploymentLogsPathHandler(IDeploymentRepository deployments, ILogger<GetAppDeploymentLogsPathHandler> logger)
     {
         _deployments = deployments;
         _logger = logger;
     }
 
     /// <inheritdoc />
-    public async Task<OneOf<string, ErrorMessage>> Handle(GetAppAppDeploymnetLogsPathQuery request, CancellationToken cancellationToken)
+    public async Task<OneOf<string, ErrorMessage>> Handle(GetAppDeploymentLogsPathQuery request, CancellationToken cancellationToken)
     {
         _logger.LogInformation("Query de busca de logs-path por deployment recebida: {NewLine}{@Request}", Environment.NewLine, request);
         

@@ -7,12 +7,12 @@ namespace ValroVo.Agent.Application.Core.Common.Queries.GetAppAppDeploymnetLogsP
     /// Request for a deployment's log path, answered with either the path string or an
     /// ErrorMessage.
     /// </summary>
-    public record GetAppAppDeploymnetLogsPathQuery : IRequest<OneOf<string, ErrorMessage>>
+    public record GetAppDeploymentLogsPathQuery : IRequest<OneOf<string, ErrorMessage>>
     {
         /// <summary>
         /// The deployment is identified only by its Guid.
         /// </summary>
-        public GetAppAppDeploymnetLogsPathQuery(Guid deploymentId)
+        public GetAppDeploymentLogsPathQuery(Guid deploymentId)
         {
             DeploymentId = deploymentId;
         }
