@@ -49,7 +49,7 @@ public class HostSettingsDatabaseController : AbstractController
     /// the saved ones.
     /// </summary>
     [HttpPost("is-online")]
-    public async Task<IActionResult> IsOnline([FromBody] GetDatabaseProviderIsAvaliableQuery getDatabaseProviderIsAvaliableQuery,
+    public async Task<IActionResult> IsOnline([FromBody] GetDatabaseProviderIsAvailableQuery getDatabaseProviderIsAvaliableQuery,
         CancellationToken cancellationToken)
     {
         var result = await HandleAsync(getDatabaseProviderIsAvaliableQuery, cancellationToken);

@@ -8,4 +8,4 @@ namespace ValroVo.Agent.Application.Core.HostSettings.Queries.GetDatabaseProvide
 /// <summary>
 /// Provider selects the tester; the connection string is passed to it unchanged.
 /// </summary>
-public record GetDatabaseProviderIsAvaliableQuery(string Provider, string ConnectionString) : IRequest<OneOf<DatabaseProviderTestConnectionInfo, ErrorMessage>>;
+public record GetDatabaseProviderIsAvailableQuery(string Provider, string ConnectionString) : IRequest<OneOf<DatabaseProviderTestConnectionInfo, ErrorMessage>>;

@@ -15,18 +15,18 @@ using ValvaZo.Agent.Application.Core.HostSettings.Dtos;
 
 namespace ValvaZo.Agent.Application.Core.HostSettings.Queries.GetDatabaseProviderIsAvaliable
 {
-    public class GetDatabaseProviderIsAvaliableHandler : IRequestHandler<GetDatabaseProviderIsAvaliableQuery,
+    public class GetDatabaseProviderIsAvailableHandler : IRequestHandler<GetDatabaseProviderIsAvailableQuery,
         OneOf<DatabaseProviderTestConnectionInfo, ErrorMessage>>
     {
-        private readonly ILogger<GetDatabaseProviderIsAvaliableHandler> _logger;
+        private readonly ILogger<GetDatabaseProviderIsAvailableHandler> _logger;
 
-        public GetDatabaseProviderIsAvaliableHandler(ILogger<GetDatabaseProviderIsAvaliableHandler> logger)
+        public GetDatabaseProviderIsAvailableHandler(ILogger<GetDatabaseProviderIsAvailableHandler> logger)
         {
             _logger = logger;
         }
 
         public async Task<OneOf<DatabaseProviderTestConnectionInfo, ErrorMessage>> Handle(
-            GetDatabaseProviderIsAvaliableQuery request,
+            GetDatabaseProviderIsAvailableQuery request,
             CancellationToken cancellationToken)
         {
             // Only the provider name is serialized, so the connection string never reaches the

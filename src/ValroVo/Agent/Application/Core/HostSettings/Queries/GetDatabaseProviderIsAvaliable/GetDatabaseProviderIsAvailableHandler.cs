@@ -7,16 +7,16 @@ using ValvaZo.Agent.Application.Core.Common.Dtos;
 
 namespace ValroVo.Agent.Application.Core.HostSettings.Queries.GetDatabaseProviderIsAvaliable;
 
-public class GetDatabaseProviderIsAvaliableHandler(IEnumerable<IDatabaseProviderConnectionTester> testers, ILogger<GetDatabaseProviderIsAvaliableHandler> logger) : IRequestHandler<GetDatabaseProviderIsAvaliableQuery, OneOf<DatabaseProviderTestConnectionInfo, ErrorMessage>>
+public class GetDatabaseProviderIsAvailableHandler(IEnumerable<IDatabaseProviderConnectionTester> testers, ILogger<GetDatabaseProviderIsAvailableHandler> logger) : IRequestHandler<GetDatabaseProviderIsAvailableQuery, OneOf<DatabaseProviderTestConnectionInfo, ErrorMessage>>
 {
     private readonly IEnumerable<IDatabaseProviderConnectionTester> _testers = testers;
-    private readonly ILogger<GetDatabaseProviderIsAvaliableHandler> _logger = logger;
+    private readonly ILogger<GetDatabaseProviderIsAvailableHandler> _logger = logger;
 
     /// <summary>
     /// Picks the tester whose provider matches exactly; the first match wins if several are
     /// registered.
     /// </summary>
-    public Task<OneOf<DatabaseProviderTestConnectionInfo, ErrorMessage>> Handle(GetDatabaseProviderIsAvaliableQuery request, CancellationToken cancellationToken)
+    public Task<OneOf<DatabaseProviderTestConnectionInfo, ErrorMessage>> Handle(GetDatabaseProviderIsAvailableQuery request, CancellationToken cancellationToken)
     {
         _logger.LogInformation("Query de verificação se provedor de banco de dados esta online: {@Request}", new { request.Provider });
         var tester = _testers.FirstOrDefault(x => x.DatabaseProvider == request.Provider);

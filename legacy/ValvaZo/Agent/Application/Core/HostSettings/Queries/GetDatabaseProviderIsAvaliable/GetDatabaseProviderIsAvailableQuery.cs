@@ -5,13 +5,13 @@ using OneOf;
 
 namespace ValvaZo.Agent.Application.Core.HostSettings.Queries.GetDatabaseProviderIsAvaliable
 {
-    public record GetDatabaseProviderIsAvaliableQuery : IRequest<OneOf<DatabaseProviderTestConnectionInfo, ErrorMessage>>
+    public record GetDatabaseProviderIsAvailableQuery : IRequest<OneOf<DatabaseProviderTestConnectionInfo, ErrorMessage>>
     {
         /// <summary>
         /// Carries the provider name and connection string to test. The answer is either a
         /// per-check status report or an ErrorMessage.
         /// </summary>
-        public GetDatabaseProviderIsAvaliableQuery(string provider, string connectionString)
+        public GetDatabaseProviderIsAvailableQuery(string provider, string connectionString)
         {
             Provider = provider;
             ConnectionString = connectionString;
