@@ -28,9 +28,8 @@ public class HostUpdateHistoryController : AbstractController
     [HttpGet("latest")]
     public async Task<IActionResult> GetLastestUpdateSearch(CancellationToken cancellationToken)
     {
-        // Despite sharing the list query's class name, this type comes from the latest-history
-        // namespace and yields a single entry.
-        var query = new ValroVo.Agent.Application.Core.Common.Queries.GetLatestAppUpdateHistory.GetAllAppUpdateHistoryQuery(ApplicationName.Host);
+        // This type comes from the latest-history namespace and yields a single entry.
+        var query = new ValroVo.Agent.Application.Core.Common.Queries.GetLatestAppUpdateHistory.GetLatestAppUpdateHistoryQuery(ApplicationName.Host);
 
         OneOf<ValroVo.Agent.Application.Core.Common.Dtos.AppUpdateHistoryResource, ValvaZo.Agent.Application.Core.Common.Dtos.ErrorMessage> result =
             await HandleAsync(query, cancellationToken);

@@ -14,22 +14,22 @@ using ValvaZo.Agent.Domain.Core.Common.ValueObjects;
 namespace ValvaZo.Agent.Application.Core.Common.Queries.GetLatestAppUpdateHistory;
 
 /// <summary>
-/// Despite the name, this query returns only the latest history entry for the given application.
+/// This query returns only the latest history entry for the given application.
 /// </summary>
-public record GetAllAppUpdateHistoryQuery(ApplicationName Application) : IRequest<OneOf<AppUpdateHistoryResource, ErrorMessage>>;
+public record GetLatestAppUpdateHistoryQuery(ApplicationName Application) : IRequest<OneOf<AppUpdateHistoryResource, ErrorMessage>>;
 
-public class GetAllAppUpdateHistoryHandler : IRequestHandler<GetAllAppUpdateHistoryQuery, OneOf<AppUpdateHistoryResource, ErrorMessage>>
+public class GetLatestAppUpdateHistoryHandler : IRequestHandler<GetLatestAppUpdateHistoryQuery, OneOf<AppUpdateHistoryResource, ErrorMessage>>
 {
     private readonly IAppUpdateHistoryRepository _appUpdateHistoryRepository;
-    private readonly ILogger<GetAllAppUpdateHistoryHandler> _logger;
+    private readonly ILogger<GetLatestAppUpdateHistoryHandler> _logger;
 
-    public GetAllAppUpdateHistoryHandler(IAppUpdateHistoryRepository appUpdateHistoryRepository, ILogger<GetAllAppUpdateHistoryHandler> logger)
+    public GetLatestAppUpdateHistoryHandler(IAppUpdateHistoryRepository appUpdateHistoryRepository, ILogger<GetLatestAppUpdateHistoryHandler> logger)
     {
         _appUpdateHistoryRepository = appUpdateHistoryRepository;
         _logger = logger;
     }
 
-    public async Task<OneOf<AppUpdateHistoryResource, ErrorMessage>> Handle(GetAllAppUpdateHistoryQuery request,
+    public async Task<OneOf<AppUpdateHistoryResource, ErrorMessage>> Handle(GetLatestAppUpdateHistoryQuery request,
         CancellationToken cancellationToken)
     {
         _logger.LogInformation("Query de busca da última busca de atualizações recebida: {0}{1}",

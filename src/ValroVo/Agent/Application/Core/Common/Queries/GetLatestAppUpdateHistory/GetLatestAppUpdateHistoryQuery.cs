@@ -11,5 +11,5 @@ namespace ValroVo.Agent.Application.Core.Common.Queries.GetLatestAppUpdateHistor
 /// último histórico de atualização por aplicação
 /// </summary>
 /// <param name="Application">A aplicação cujo histórico de atualização será buscado</param>
-public record GetAllAppUpdateHistoryQuery(ApplicationName Application) 
+public record GetLatestAppUpdateHistoryQuery(ApplicationName Application) 
     : IRequest<OneOf<AppUpdateHistoryResource, ErrorMessage>>;

@@ -15,16 +15,15 @@ namespace ValroVo.Agent.Application.Core.Common.Queries.GetLatestAppUpdateHistor
 /// <remarks>
 /// Cria uma instancia da classe
 /// </remarks>
-public class GetAllAppUpdateHistoryHandler(IAppUpdateHistoryRepository appUpdateHistoryRepository, 
-    ILogger<GetAllAppUpdateHistoryHandler> logger) : IRequestHandler<GetAllAppUpdateHistoryQuery, OneOf<AppUpdateHistoryResource, ErrorMessage>>
+public class GetLatestAppUpdateHistoryHandler(IAppUpdateHistoryRepository appUpdateHistoryRepository, 
+    ILogger<GetLatestAppUpdateHistoryHandler> logger) : IRequestHandler<GetLatestAppUpdateHistoryQuery, OneOf<AppUpdateHistoryResource, ErrorMessage>>
 {
     /// <inheritdoc/>
-    public async Task<OneOf<AppUpdateHistoryResource, ErrorMessage>> Handle(GetAllAppUpdateHistoryQuery request, CancellationToken cancellationToken)
+    public async Task<OneOf<AppUpdateHistoryResource, ErrorMessage>> Handle(GetLatestAppUpdateHistoryQuery request, CancellationToken cancellationToken)
     {
         logger.LogInformation("Query de busca da última busca de atualizações recebida: {NewLine}{@Request}", Environment.NewLine, request);
         
-        // Only the most recent entry for the requested application is fetched, whatever the
-        // handler's name suggests.
+        // Only the most recent entry for the requested application is fetched.
         var entity = await appUpdateHistoryRepository.GetLatestByApplicationAsync(request.Application, cancellationToken);
 
         // A missing history is reported as an error value instead of an exception or an empty
