@@ -57,7 +57,7 @@ public class
         var validationResult = Validate(databaseInstance);
 
         if (!validationResult.IsValid)
-            return (ErrorMessage)validationResult.Errors;
+            return validationResult.Errors;
 
         await SaveAsync(databaseInstance, cancellationToken);
 

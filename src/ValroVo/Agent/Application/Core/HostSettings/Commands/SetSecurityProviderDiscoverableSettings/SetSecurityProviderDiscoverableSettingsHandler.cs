@@ -95,7 +95,7 @@ public class SetSecurityProviderDiscoverableSettingsHandler(
 		// The Provider value comes from the settings object, not from the request.
 		var configurationKeyAndValues = new (string, object)[]
 		{
-			("Security__0__Provider", (object)settings.Provider),
+			("Security__0__Provider", settings.Provider),
 			("Security__0__Issuer", settings.Issuer),
 			("Security__0__DiscoveryEndpoint", settings.DiscoveryEndpoint),
 			("Security__0__AdminUsername", settings.AdminUsername),

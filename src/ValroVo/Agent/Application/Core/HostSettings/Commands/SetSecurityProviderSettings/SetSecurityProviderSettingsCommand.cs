@@ -50,7 +50,7 @@ public class SetSecurityProviderSettingsHandler(
         // Nothing is removed or written when validation fails, so existing settings stay as they
         // were.
         if (!validationResult.IsValid)
-            return (ErrorMessage)validationResult.Errors;
+            return validationResult.Errors;
 
         await SaveAsync(instance, cancellationToken);
 
