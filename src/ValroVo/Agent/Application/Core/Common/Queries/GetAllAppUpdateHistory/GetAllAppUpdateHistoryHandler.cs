@@ -42,7 +42,7 @@ namespace ValroVo.Agent.Application.Core.Common.Queries.GetAllAppUpdateHistory
                 };
             }
 
-            var result = queryResult.Select(queryResult => queryResult.Adapt<AppUpdateHistoryResource>()).ToList();
+            var result = queryResult.Select(item => item.Adapt<AppUpdateHistoryResource>()).ToList();
 
             return result;
         }

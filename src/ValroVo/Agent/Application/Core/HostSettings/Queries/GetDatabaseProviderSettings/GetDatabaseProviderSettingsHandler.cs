@@ -15,7 +15,7 @@ namespace ValroVo.Agent.Application.Core.HostSettings.Queries.GetDatabaseProvide
 /// </summary>
 public class GetDatabaseProviderSettingsHandler : IRequestHandler<GetDatabaseProviderSettingsQuery, OneOf<DatabaseProviderSettingsResource, ErrorMessage>>
 {
-    private readonly Domain.Core.Common.Repositories.IAppSettingsRepository _repository;
+    private readonly IAppSettingsRepository _repository;
     private readonly ILogger<GetDatabaseProviderSettingsHandler> _logger;
     public GetDatabaseProviderSettingsHandler(IAppSettingsRepository repository, ILogger<GetDatabaseProviderSettingsHandler> logger)
     {
