@@ -49,10 +49,10 @@ public class HostSettingsDatabaseController : AbstractController
     /// the saved ones.
     /// </summary>
     [HttpPost("is-online")]
-    public async Task<IActionResult> IsOnline([FromBody] GetDatabaseProviderIsAvailableQuery getDatabaseProviderIsAvaliableQuery,
+    public async Task<IActionResult> IsOnline([FromBody] GetDatabaseProviderIsAvailableQuery getDatabaseProviderIsAvailableQuery,
         CancellationToken cancellationToken)
     {
-        var result = await HandleAsync(getDatabaseProviderIsAvaliableQuery, cancellationToken);
+        var result = await HandleAsync(getDatabaseProviderIsAvailableQuery, cancellationToken);
 
         return result.Match<IActionResult>(Ok, BadRequest);
     }
