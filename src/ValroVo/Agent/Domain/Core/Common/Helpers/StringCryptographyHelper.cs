@@ -35,7 +35,7 @@ public static class StringCryptographyHelper
 
 		using var aes = Aes.Create();
 
-		var httpCryptoKey = Convert.FromBase64String(CryptoKey);
+		var key = Convert.FromBase64String(CryptoKey);
 		// IV length comes from a fresh Aes instance, matching the 16-byte block size used when
 		// encrypting.
 		var iv = new byte[aes.IV.Length];
@@ -44,7 +44,7 @@ public static class StringCryptographyHelper
 
 		memoryStream.Read(iv, 0, iv.Length);
 
-		using var cryptoStream = new CryptoStream(memoryStream, aes.CreateDecryptor(httpCryptoKey, iv), CryptoStreamMode.Read);
+		using var cryptoStream = new CryptoStream(memoryStream, aes.CreateDecryptor(key, iv), CryptoStreamMode.Read);
 		using var reader = new StreamReader(cryptoStream);
 
 		return reader.ReadToEnd();
