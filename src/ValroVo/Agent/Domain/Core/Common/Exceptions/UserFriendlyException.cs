@@ -5,9 +5,9 @@ namespace ValroVo.Agent.Domain.Core.Common.Exceptions;
 /// </summary>
 public class UserFriendlyException(string code, string message) : Exception(message)
 {
-	//
-	// Resumo:
-	//     Gets error code property.
+	/// <summary>
+	/// Gets error code property.
+	/// </summary>
 	public string Code { get; } = code;
 
 	public string DetailedMessage { get; init; }
