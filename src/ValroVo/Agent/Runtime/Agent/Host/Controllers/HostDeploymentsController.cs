@@ -5,7 +5,7 @@ using ValvaZo.Agent.Runtime.Agent.Common.Controllers;
 using ValroVo.Agent.Application.Core.Common.Dtos;
 using ValroVo.Agent.Application.Core.Common.Queries.GetAllDeployments;
 using ValroVo.Agent.Application.Core.Common.Queries.GetAppDeploymentLogs;
-using ValroVo.Agent.Application.Core.Common.Queries.GetAppAppDeploymnetLogsPath;
+using ValroVo.Agent.Application.Core.Common.Queries.GetAppDeploymentLogsPath;
 using ValroVo.Agent.Domain.Core.Common.ValueObjects;
 using ValroVo.Agent.Runtime.Agent.Common.ApiDescription;
 

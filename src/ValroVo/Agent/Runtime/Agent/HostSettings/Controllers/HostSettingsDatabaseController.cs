@@ -1,7 +1,7 @@
 using Microsoft.AspNetCore.Mvc;
 using ValroVo.Agent.Application.Core.HostSettings.Commands.SetDatabaseProviderSettings;
 using ValvaZo.Agent.Application.Core.HostSettings.Dtos;
-using ValroVo.Agent.Application.Core.HostSettings.Queries.GetDatabaseProviderIsAvaliable;
+using ValroVo.Agent.Application.Core.HostSettings.Queries.GetDatabaseProviderIsAvailable;
 using ValroVo.Agent.Application.Core.HostSettings.Queries.GetDatabaseProviderSettings;
 using ValroVo.Agent.Domain.Core.HostSettings.ValueObjects;
 using ValroVo.Agent.Runtime.Agent.Common.ApiDescription;

@@ -2,7 +2,7 @@ using MediatR;
 
 using Microsoft.AspNetCore.Mvc;
 
-using ValroVo.Agent.Application.Core.Common.Commands.UpdateAllSettingByApp;
+using ValroVo.Agent.Application.Core.Common.Commands.UpdateAllSettingsByApp;
 using ValroVo.Agent.Domain.Core.Common.Extensions;
 using ValroVo.Agent.Runtime.Agent.Common.ApiDescription;
 using ValroVo.Agent.Runtime.Agent.Common.Filters;

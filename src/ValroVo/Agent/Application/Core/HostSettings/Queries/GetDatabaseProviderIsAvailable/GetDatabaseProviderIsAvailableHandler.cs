@@ -5,7 +5,7 @@ using ValroVo.Agent.Domain.Core.HostSettings.Services;
 using ValroVo.Agent.Domain.Core.HostSettings.ValueObjects;
 using ValvaZo.Agent.Application.Core.Common.Dtos;
 
-namespace ValroVo.Agent.Application.Core.HostSettings.Queries.GetDatabaseProviderIsAvaliable;
+namespace ValroVo.Agent.Application.Core.HostSettings.Queries.GetDatabaseProviderIsAvailable;
 
 public class GetDatabaseProviderIsAvailableHandler(IEnumerable<IDatabaseProviderConnectionTester> testers, ILogger<GetDatabaseProviderIsAvailableHandler> logger) : IRequestHandler<GetDatabaseProviderIsAvailableQuery, OneOf<DatabaseProviderTestConnectionInfo, ErrorMessage>>
 {

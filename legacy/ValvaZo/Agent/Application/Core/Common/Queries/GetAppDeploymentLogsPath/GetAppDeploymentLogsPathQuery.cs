@@ -3,7 +3,7 @@ using MediatR;
 using OneOf;
 using ValvaZo.Agent.Application.Core.Common.Dtos;
 
-namespace ValvaZo.Agent.Application.Core.Common.Queries.GetAppAppDeploymnetLogsPath
+namespace ValvaZo.Agent.Application.Core.Common.Queries.GetAppDeploymentLogsPath
 {
     /// <summary>
     /// The id is the only input; it is passed unchanged to the repository lookup.

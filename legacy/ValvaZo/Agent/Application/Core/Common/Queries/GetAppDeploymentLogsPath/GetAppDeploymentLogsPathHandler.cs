@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 using ValvaZo.Agent.Application.Core.Common.Dtos;
 using ValvaZo.Agent.Domain.Core.Common.Repositories;
 
-namespace ValvaZo.Agent.Application.Core.Common.Queries.GetAppAppDeploymnetLogsPath
+namespace ValvaZo.Agent.Application.Core.Common.Queries.GetAppDeploymentLogsPath
 {
     /// <summary>
     /// Answers a deployment id with its logs folder, or an ErrorMessage when the repository has no

@@ -3,7 +3,7 @@ using ValvaZo.Agent.Application.Core.HostSettings.Dtos;
 using MediatR;
 using OneOf;
 
-namespace ValvaZo.Agent.Application.Core.HostSettings.Queries.GetDatabaseProviderIsAvaliable
+namespace ValvaZo.Agent.Application.Core.HostSettings.Queries.GetDatabaseProviderIsAvailable
 {
     public record GetDatabaseProviderIsAvailableQuery : IRequest<OneOf<DatabaseProviderTestConnectionInfo, ErrorMessage>>
     {

@@ -4,7 +4,7 @@ using OneOf;
 using ValroVo.Agent.Domain.Core.Common.Repositories;
 using ValvaZo.Agent.Application.Core.Common.Dtos;
 
-namespace ValroVo.Agent.Application.Core.Common.Queries.GetAppAppDeploymnetLogsPath;
+namespace ValroVo.Agent.Application.Core.Common.Queries.GetAppDeploymentLogsPath;
 
 /// <summary>
 /// Implementação concreta de <see cref="IRequestHandler{TRequest,TResponse}"/> que reprenta um manipulador de

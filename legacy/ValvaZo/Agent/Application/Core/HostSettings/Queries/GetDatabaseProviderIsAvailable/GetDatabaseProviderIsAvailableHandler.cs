@@ -13,7 +13,7 @@ using OneOf;
 using ValvaZo.Agent.Application.Core.Common.Dtos;
 using ValvaZo.Agent.Application.Core.HostSettings.Dtos;
 
-namespace ValvaZo.Agent.Application.Core.HostSettings.Queries.GetDatabaseProviderIsAvaliable
+namespace ValvaZo.Agent.Application.Core.HostSettings.Queries.GetDatabaseProviderIsAvailable
 {
     public class GetDatabaseProviderIsAvailableHandler : IRequestHandler<GetDatabaseProviderIsAvailableQuery,
         OneOf<DatabaseProviderTestConnectionInfo, ErrorMessage>>

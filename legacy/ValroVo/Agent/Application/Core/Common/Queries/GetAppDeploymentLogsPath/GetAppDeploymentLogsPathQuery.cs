@@ -1,7 +1,7 @@
 using MediatR;
 using OneOf;
 using ValvaZo.Agent.Application.Core.Common.Dtos;
-namespace ValroVo.Agent.Application.Core.Common.Queries.GetAppAppDeploymnetLogsPath
+namespace ValroVo.Agent.Application.Core.Common.Queries.GetAppDeploymentLogsPath
 {
     /// <summary>
     /// Request for a deployment's log path, answered with either the path string or an

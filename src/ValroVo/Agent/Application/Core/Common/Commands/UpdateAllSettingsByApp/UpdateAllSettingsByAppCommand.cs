@@ -1,7 +1,7 @@
 using ValroVo.Agent.Domain.Core.Common.ValueObjects;
 using MediatR;
 
-namespace ValroVo.Agent.Application.Core.Common.Commands.UpdateAllSettingByApp
+namespace ValroVo.Agent.Application.Core.Common.Commands.UpdateAllSettingsByApp
 {
     /// <summary>
     /// Full replace: after handling, the application holds exactly the given keys.

@@ -2,7 +2,7 @@ using MediatR;
 using OneOf;
 using ValvaZo.Agent.Application.Core.Common.Dtos;
 
-namespace ValroVo.Agent.Application.Core.Common.Queries.GetAppAppDeploymnetLogsPath;
+namespace ValroVo.Agent.Application.Core.Common.Queries.GetAppDeploymentLogsPath;
 
 /// <summary>
 /// Uma implementação concreta da classe <see cref="IRequest{TResponse}"/> que representa uma busca do

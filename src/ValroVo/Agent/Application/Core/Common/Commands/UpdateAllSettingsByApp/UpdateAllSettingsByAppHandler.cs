@@ -2,7 +2,7 @@ using ValroVo.Agent.Domain.Core.Common.Repositories;
 using MediatR;
 using Microsoft.Extensions.Logging;
 
-namespace ValroVo.Agent.Application.Core.Common.Commands.UpdateAllSettingByApp
+namespace ValroVo.Agent.Application.Core.Common.Commands.UpdateAllSettingsByApp
 {
     public class UpdateAllSettingsByAppHandler : IRequestHandler<UpdateAllSettingsByAppCommand, Unit>
     {
