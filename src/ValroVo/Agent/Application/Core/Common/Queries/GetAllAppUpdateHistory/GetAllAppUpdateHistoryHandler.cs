@@ -42,9 +42,7 @@ namespace ValroVo.Agent.Application.Core.Common.Queries.GetAllAppUpdateHistory
                 };
             }
 
-            var result = queryResult.Select(item => item.Adapt<AppUpdateHistoryResource>()).ToList();
-
-            return result;
+            return queryResult.Select(item => item.Adapt<AppUpdateHistoryResource>()).ToList();
         }
     }
 }

@@ -38,9 +38,7 @@ namespace ValroVo.Agent.Application.Core.Common.Queries.GetAllDeployments
 
             // Materialized with ToList so the mapping runs once here rather than each time the
             // caller enumerates.
-            var result = queryResult.Select(item => item.Adapt<AppDeploymentResource>()).ToList();
-
-            return result;
+            return queryResult.Select(item => item.Adapt<AppDeploymentResource>()).ToList();
         }
     }
 }
