@@ -15,11 +15,11 @@ public class HostUpdateHistoryController : AbstractController
     public async Task<IActionResult> GetUpdatesHistory(CancellationToken cancellationToken)
     {
         // History is always filtered to the host application, never another application name.
-        var command = new GetAllAppUpdateHistoryQuery(ApplicationName.Host);
+        var query = new GetAllAppUpdateHistoryQuery(ApplicationName.Host);
 
         OneOf<IEnumerable<ValroVo.Agent.Application.Core.Common.Dtos.AppUpdateHistoryResource>,
                         ValvaZo.Agent.Application.Core.Common.Dtos.ErrorMessage> result =
-            await HandleAsync(command, cancellationToken);
+            await HandleAsync(query, cancellationToken);
 
         // Success returns the entries as 200, even when the list is empty; failure returns 400.
         return result.Match<IActionResult>(Ok, BadRequest);

@@ -32,7 +32,7 @@ public class HostSettingsSecurityProviderController : AbstractController
     }
     
     /// <summary>
-    /// UnitOfWork wraps the save, so only this endpoint and the other PUT are marked as writing.
+    /// UnitOfWork wraps the save, so the settings are committed only when it succeeds.
     /// </summary>
     [UnitOfWork]
     [HttpPut]
