@@ -66,10 +66,10 @@ public static class AgentInstance
             File.WriteAllText(filePath, Guid.NewGuid().ToString());
         }
 
-        var guid = File.ReadAllText(filePath);
-        if (!Guid.TryParse(guid, out var innerGuid)) { innerGuid = Guid.NewGuid(); File.WriteAllText(filePath, innerGuid.ToString()); }
+        var fileText = File.ReadAllText(filePath);
+        if (!Guid.TryParse(fileText, out var installationId)) { installationId = Guid.NewGuid(); File.WriteAllText(filePath, installationId.ToString()); }
 
-        return innerGuid;
+        return installationId;
     }
 
     private static int ResolvePlatform()

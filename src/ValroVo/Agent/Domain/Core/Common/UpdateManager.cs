@@ -50,7 +50,7 @@ public class UpdateManager : IUpdateManager
 			// Remove old versions of the application, including deployments and files (except for the new one)
 			await UndeployOldDeploymentsAsync(applicationName, cancellationToken);
 			
-			// Insert an entry on the TR update history
+			// Insert an entry on the update history
 			var update = new AppUpdateHistory(applicationName, patch.Version, deployment.Id);
 			await _updateHistoryRepository.AddAsync(update, cancellationToken);
 

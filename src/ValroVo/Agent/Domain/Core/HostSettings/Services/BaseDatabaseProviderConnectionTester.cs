@@ -117,9 +117,9 @@ public abstract class BaseDatabaseProviderConnectionTester : IDatabaseProviderCo
     protected abstract IDbCommand GetIsOwnerCommand(IDbConnection conn);
 
     /// <summary>
-    /// Recupera o status do relatório para a permissão de criar tabelas
+    /// Recupera o status do relatório para a permissão de alterar tabelas
     /// </summary>
-    /// <param name="canAlterTable">Valor que define se pode criar tabelas</param>
+    /// <param name="canAlterTable">Valor que define se pode alterar tabelas</param>
     /// <returns>Status do relatório</returns>
     protected static ValueObjects.DatabaseProviderTestConnectionInfoStatus GetCanAlterTableStatus(bool canAlterTable)
     {

@@ -4,7 +4,7 @@ namespace ValroVo.Agent.Domain.Core.HostSettings.ValueObjects;
 
 /// <summary>
 /// Identity provider located through a discovery endpoint. Only DiscoveryEndpoint is checked as a
-/// URL by the spec below.
+/// URL, by HostSecurityProviderSettingsDiscoveryEndpointShouldBeValidUrlSpec.
 /// </summary>
 public record HostSettingsSecurityProviderDiscoverable: IHostSettingsSecurityProvider
 {
