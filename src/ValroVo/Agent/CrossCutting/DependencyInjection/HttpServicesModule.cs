@@ -70,7 +70,7 @@ namespace ValroVo.Agent.CrossCutting.DependencyInjection
         }
         
         /// <summary>
-        /// Opção de variavel de ambiente para substituir URL de Discovery
+        /// Opção de variavel de ambiente para substituir a URL do feed de atualizações
         /// </summary>
         /// <param name="config"></param>
         /// <returns></returns>
