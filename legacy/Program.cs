@@ -75,12 +75,12 @@ try
 
     builder.Services.AddSpaFallback();
 
-    builder.Services.AddCors(options => options.AddPolicy("AllowAllOrigins", builder =>
+    builder.Services.AddCors(options => options.AddPolicy("AllowAllOrigins", policyBuilder =>
     {
-        builder.AllowAnyHeader();
-        builder.AllowAnyMethod();
+        policyBuilder.AllowAnyHeader();
+        policyBuilder.AllowAnyMethod();
         // The front end is served by the agent itself, so no other origin is allowed.
-        builder.WithOrigins();
+        policyBuilder.WithOrigins();
     }));
 
     var application = builder.Build();
