@@ -14,9 +14,9 @@ namespace ValvaZo.Agent.Runtime.Agent.Installer.Services
 
         public void Execute(string command)
         {
-            using var setup = new Process();
+            using var process = new Process();
 
-            setup.StartInfo = new ProcessStartInfo
+            process.StartInfo = new ProcessStartInfo
             {
                 WindowStyle = ProcessWindowStyle.Hidden,
                 FileName = "cmd.exe",
@@ -26,9 +26,9 @@ namespace ValvaZo.Agent.Runtime.Agent.Installer.Services
                 UseShellExecute = true
             };
 
-            setup.Start();
+            process.Start();
             // Blocks until the shell exits, so callers can rely on the command having finished.
-            setup.WaitForExit();
+            process.WaitForExit();
             _logger.LogInformation("Linha de comando executada: {CmdLine}", command);
         }
     }
