@@ -1,7 +1,7 @@
 namespace ValvaZo.Agent.Application.Core.Common.Dtos;
 
 /// <summary>
-/// Error record with a code, a message and an optional detailed message, which defaults to null.
+/// Error with a code, a message and an optional detailed message, which defaults to null.
 /// </summary>
 public class ErrorMessage(
     string code,
@@ -9,7 +9,7 @@ public class ErrorMessage(
     string detailedMessage = null)
 {
     /// <summary>
-    /// Parameterless constructor that leaves every field null, so the record can be created empty
+    /// Parameterless constructor that leaves every field null, so an error can be created empty
     /// and filled through its properties.
     /// </summary>
     public ErrorMessage() : this(null, null)

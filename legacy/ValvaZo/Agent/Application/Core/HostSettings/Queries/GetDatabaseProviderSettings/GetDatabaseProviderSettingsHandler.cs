@@ -35,24 +35,24 @@ namespace ValvaZo.Agent.Application.Core.HostSettings.Queries.GetDatabaseProvide
         public async Task<OneOf<DatabaseProviderSettingsResource, ErrorMessage>> Handle(GetDatabaseProviderSettingsQuery request, CancellationToken cancellationToken)
         {
             _logger.LogInformation("Query de busca de configurações de banco de dados do Host recebida: {0}{1}", Environment.NewLine, JsonConvert.SerializeObject(request, Formatting.Indented));
-            var resources = new DatabaseProviderSettingsResource();
+            var resource = new DatabaseProviderSettingsResource();
             // The provider name is held in the setting named DefaultConnectionString.
             var provider = await _repository.GetByNameAsync("DefaultConnectionString", ApplicationName.Agent, cancellationToken);
             // With no provider setting, both Provider and ConnectionString stay unset on the
             // returned resource.
-            if (provider is null) return resources;
-            resources.Provider = provider.Value.ToString();
+            if (provider is null) return resource;
+            resource.Provider = provider.Value.ToString();
             // The provider name forms part of the second setting's name, so an empty one skips
             // that lookup.
-            if (!string.IsNullOrEmpty(resources.Provider))
+            if (!string.IsNullOrEmpty(resource.Provider))
             {
                 // For a provider named, say, Postgres, the setting read is
                 // ConnectionStrings__Postgres.
-                var connectionStringSetting = await _repository.GetByNameAsync($"ConnectionStrings__{resources.Provider}", ApplicationName.Agent, cancellationToken);
+                var connectionStringSetting = await _repository.GetByNameAsync($"ConnectionStrings__{resource.Provider}", ApplicationName.Agent, cancellationToken);
                 // A missing setting or one with no value leaves ConnectionString null.
-                resources.ConnectionString = connectionStringSetting?.Value?.ToString();
+                resource.ConnectionString = connectionStringSetting?.Value?.ToString();
             }
-            return resources;
+            return resource;
         }
     }
 }

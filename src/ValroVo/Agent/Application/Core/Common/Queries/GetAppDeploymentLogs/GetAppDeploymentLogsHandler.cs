@@ -29,9 +29,9 @@ public class GetAppDeploymentLogsHandler : IRequestHandler<GetAppDeploymentLogsQ
     {
         _logger.LogInformation("Query de busca de logs por deployment recebida: {NewLine}{@Request}", Environment.NewLine, request);
         
-        var instance = await _deployments.GetByIdAsync(request.DeploymentId, cancellationToken);
+        var deployment = await _deployments.GetByIdAsync(request.DeploymentId, cancellationToken);
 
-        if (instance == null)
+        if (deployment == null)
         {
             return new ErrorMessage
             {
@@ -41,8 +41,8 @@ public class GetAppDeploymentLogsHandler : IRequestHandler<GetAppDeploymentLogsQ
         }
 
         // The logs folder is always the "logs" subfolder of the deployment's work directory,
-        // matching the path handler below.
-        return await GetLastFileLogAsync(instance.WorkDirectory + "/logs", cancellationToken);
+        // matching GetAppDeploymentLogsPathHandler.
+        return await GetLastFileLogAsync(deployment.WorkDirectory + "/logs", cancellationToken);
     }
 
     /// <summary>

@@ -29,9 +29,9 @@ public class GetAppDeploymentLogsPathHandler : IRequestHandler<GetAppDeploymentL
     {
         _logger.LogInformation("Query de busca de logs-path por deployment recebida: {NewLine}{@Request}", Environment.NewLine, request);
         
-        var instance = await _deployments.GetByIdAsync(request.DeploymentId, cancellationToken);
+        var deployment = await _deployments.GetByIdAsync(request.DeploymentId, cancellationToken);
 
-        if (instance == null)
+        if (deployment == null)
         {
             return new ErrorMessage
             {
@@ -41,6 +41,6 @@ public class GetAppDeploymentLogsPathHandler : IRequestHandler<GetAppDeploymentL
         }
 
         // The path is built by plain concatenation and is not checked for existence here.
-        return instance.WorkDirectory + "/logs";
+        return deployment.WorkDirectory + "/logs";
     }
 }

@@ -40,8 +40,8 @@ public class GetCurrentDeploymentQueryHandler : IRequestHandler<GetCurrentDeploy
             return Task.FromResult<OneOf<AppDeploymentResource, ErrorMessage>>((AppDeploymentResource)null!);
 
         var currentDeployment = _hostManager.CurrentDeploy;
-        var currentDeploymentWrapper = currentDeployment.Adapt<AppDeploymentResource>();
+        var currentDeploymentResource = currentDeployment.Adapt<AppDeploymentResource>();
 
-        return Task.FromResult<OneOf<AppDeploymentResource, ErrorMessage>>(currentDeploymentWrapper);
+        return Task.FromResult<OneOf<AppDeploymentResource, ErrorMessage>>(currentDeploymentResource);
     }
 }

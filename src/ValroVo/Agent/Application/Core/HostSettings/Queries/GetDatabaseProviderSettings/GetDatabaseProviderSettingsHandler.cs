@@ -27,28 +27,28 @@ public class GetDatabaseProviderSettingsHandler : IRequestHandler<GetDatabasePro
     {
         _logger.LogInformation("Query de busca de configurações de banco de dados do Host recebida: {NewLine}{@Request}", Environment.NewLine, request);
 
-        var resources = new DatabaseProviderSettingsResource();
+        var resource = new DatabaseProviderSettingsResource();
 
         // This setting holds the provider name, not a connection string.
         var appSettings = await _repository.GetByNameAsync("DefaultConnectionString", cancellationToken: cancellationToken);
         if (appSettings is null)
-            return resources;
+            return resource;
 
         // An empty provider name stops here, leaving Provider empty and no connection string.
-        resources.Provider = appSettings.Value.ToString()!;
-        if (string.IsNullOrEmpty(resources.Provider))
-            return resources;
+        resource.Provider = appSettings.Value.ToString()!;
+        if (string.IsNullOrEmpty(resource.Provider))
+            return resource;
 
         // The provider name picks the key, e.g. provider "SqlServer" reads
         // "ConnectionStrings__SqlServer".
-        appSettings = await _repository.GetByNameAsync($"ConnectionStrings__{resources.Provider}", cancellationToken: cancellationToken);
+        appSettings = await _repository.GetByNameAsync($"ConnectionStrings__{resource.Provider}", cancellationToken: cancellationToken);
         if (appSettings is null)
-            return resources;
+            return resource;
 
         // Setting Password to empty keeps the key but drops its value. The trailing ";" is
         // appended after the builder's output.
         var connectionString = new DbConnectionStringBuilder { ConnectionString = appSettings.Value.ToString(), ["Password"] = string.Empty }.ConnectionString + ";";
         
-        return resources with { ConnectionString = connectionString };
+        return resource with { ConnectionString = connectionString };
     }
 }

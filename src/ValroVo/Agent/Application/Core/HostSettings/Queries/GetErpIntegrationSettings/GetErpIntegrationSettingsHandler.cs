@@ -27,7 +27,7 @@ public class GetErpIntegrationSettingsHandler(ISecurityProviderDiscoveryApi disc
         var discoverableMetadata = await _discoveryApi.GetDiscoveryMetadataAsync(request.DiscoveryEndpoint, request.Username, request.Password, cancellationToken);
         // Issuer and admin username are required by the constructor; the remaining properties are
         // filled in afterwards.
-        var response = new ErpIntegrationSettingsResponse(discoverableMetadata.Issuer, discoverableMetadata.AdminUsername)
+        return new ErpIntegrationSettingsResponse(discoverableMetadata.Issuer, discoverableMetadata.AdminUsername)
         {
             TokenInfo = new TokenInfoResponse(discoverableMetadata.SecurityToken.Type, discoverableMetadata.SecurityToken.AccessToken),
             LicenseServer = await GetLicenseServerSettingsAsync(discoverableMetadata, cancellationToken),
@@ -36,8 +36,6 @@ public class GetErpIntegrationSettingsHandler(ISecurityProviderDiscoveryApi disc
                 ? await _integrationSetupApi.GetIntegrationUriAsync(discoverableMetadata.IntegrationsSetupUri, discoverableMetadata.SecurityToken, cancellationToken)
                 : null
         };
-
-        return response;
     }
 
     /// <summary>

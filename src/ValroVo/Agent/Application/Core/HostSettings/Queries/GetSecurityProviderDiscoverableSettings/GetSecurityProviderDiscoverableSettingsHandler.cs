@@ -54,7 +54,7 @@ public class GetSecurityProviderDiscoverableSettingsHandler(
         // fallback public address.
         var port = settings.GetHostPort();
 
-        var resource = new SecurityProviderDiscoverableSettingsResource
+        return new SecurityProviderDiscoverableSettingsResource
         {
             Issuer = settings.GetByName<string>("Security__0__Issuer"),
             AdminUsername = settings.GetByName<string>("Security__0__AdminUsername"),
@@ -65,8 +65,6 @@ public class GetSecurityProviderDiscoverableSettingsHandler(
             LicenseServer = await _sender.Send(new GetLicenseServerSettingsQuery(), cancellationToken),
             SslCertificate = GetSslCertificate(settings)
         };
-
-        return resource;
     }
 
     private async Task<string> GetPublicValroVoUriAsync(int port, CancellationToken cancellationToken)
