@@ -53,11 +53,11 @@ public class SetDatabaseProviderSettingsHandler : IRequestHandler<SetDatabasePro
             settings.ConnectionString = "Data Source=" + AgentInstance.GetPath("db", "ValvaZo.sqlite");
         }
 
-        IValidationResult validate = Validate(settings);
+        IValidationResult validationResult = Validate(settings);
 
-        if (!validate.IsValid)
+        if (!validationResult.IsValid)
         {
-            return validate.Errors;
+            return validationResult.Errors;
         }
 
         await SaveAsync(settings, cancellationToken);

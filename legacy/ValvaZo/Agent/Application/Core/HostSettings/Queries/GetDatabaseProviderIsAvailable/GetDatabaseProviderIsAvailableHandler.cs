@@ -41,7 +41,7 @@ namespace ValvaZo.Agent.Application.Core.HostSettings.Queries.GetDatabaseProvide
             {
                 "SqlServer" => GetSqlServerConnectionReport(request.ConnectionString),
                 "PostgreSQL" => GetPostgreSqlConnectionReport(request.ConnectionString),
-                "SqLite" => ValidSqLiteConnectionString(request.ConnectionString),
+                "SqLite" => GetSqLiteConnectionReport(request.ConnectionString),
                 _ => new DatabaseProviderTestConnectionInfo()
             };
         }
@@ -614,7 +614,7 @@ namespace ValvaZo.Agent.Application.Core.HostSettings.Queries.GetDatabaseProvide
             return GetConnectionReportFromPostgreSql(conn, connectionString);
         }
 
-        private static DatabaseProviderTestConnectionInfo? ValidSqLiteConnectionString(string connectionString)
+        private static DatabaseProviderTestConnectionInfo? GetSqLiteConnectionReport(string connectionString)
         {
             try
             {
